@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+
+
+public class BooleanEvent : UnityEvent<bool>
+{
+
+}

@@ -1,0 +1,19 @@
+/// <summary>
+/// An IAnalyticsProvider whose send methods do nothing; EnableDebug is only stored.
+/// </summary>
+public class DummyAnalytisProvider : IAnalyticsProvider
+{
+    public bool EnableDebug
+    {
+        get;
+        set;
+    }
+
+    public void SendEvent(object obj)
+    {
+    }
+
+    public void SendStandardEvent(object obj)
+    {
+    }
+}

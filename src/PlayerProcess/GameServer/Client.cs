@@ -1,0 +1,374 @@
+using System;
+using System.Reflection;
+using Lidgren.Network;
+
+namespace Gravity.Farm {
+  public class ClientNetworkService
+  {
+    internal NetworkMessageHandlers handlers;
+
+    private IServerNetworkService serverService;
+
+		private static readonly ILogger logger = new UnityLogger(MethodInfo.GetCurrentMethod().DeclaringType);
+
+		// Events for all incoming message types
+		public event Action<AccountResult> ReplyCreateAccountEvent;
+		public event Action<LoginResult, LoginReplyMessage> ReplyLoginEvent;
+		public event Action<LoginResult> ReplyLogoutEvent;
+		public event Action<LoginResult> ReplyReconnectEvent;
+		public event Action<int> ReplyGetServerVersionEvent;
+		public event Action<AccountResult> ReplySetUsernameEvent;
+		public event Action<AccountResult> ReplySetUserIconEvent;
+		public event Action<GameStateResult> ReplySetPlayerLevelEvent;
+		public event Action<AccountResult> ReplySetDeviceTokenEvent;
+		public event Action<AccountResult> ReplySetPlatformInfoEvent;
+		public event Action<NetBuffer> PushAccountDataEvent;
+		public event Action<NetBuffer> PushGameStateDataEvent;
+		public event Action<NetBuffer> PushMailboxDataEvent;
+		public event Action<NetBuffer> PushSocialDataEvent;
+		public event Action<SystemEventMessage> PushSystemEventEvent;
+		public event Action<MailResult,int> ReplyReadMailEvent;
+		public event Action<ServiceMailResult> ReplySendServiceMailEvent;
+		public event Action<CloudStorageResult, CloudDocumentPackage> ReplyDownloadCloudDocumentEvent;
+		public event Action<CloudStorageResult> ReplyUploadCloudDocumentEvent;
+		public event Action<CloudStorageResult> ReplySyncCloudDocumentEvent;
+
+		private ClientNetworkService ()
+    {
+      handlers = new NetworkMessageHandlers();
+    }
+
+    private void RegisterHandler(ushort msgType, NetworkMessageDelegate handler) {
+			handlers.RegisterHandler(msgType, handler);
+		}
+
+		private void RegisterHandlers()
+    {
+			RegisterHandler(39017, ReplyCreateAccount);
+			RegisterHandler(60295, ReplyLogin);
+			RegisterHandler(46145, ReplyLogout);
+			RegisterHandler(55608, ReplyReconnect);
+			RegisterHandler(23190, ReplyGetServerVersion);
+			RegisterHandler(38905, ReplySetUsername);
+			RegisterHandler(17426, ReplySetUserIcon);
+			RegisterHandler(55331, ReplySetPlayerLevel);
+			RegisterHandler(49423, ReplySetDeviceToken);
+			RegisterHandler(6290, ReplySetPlatformInfo);
+			RegisterHandler(47000, PushAccountData);
+			RegisterHandler(29861, PushGameStateData);
+			RegisterHandler(18766, PushMailboxData);
+			RegisterHandler(18156, PushSocialData);
+			RegisterHandler(58754, PushSystemEvent);
+			RegisterHandler(55693, ReplyReadMail);
+			RegisterHandler(8785, ReplySendServiceMail);
+			RegisterHandler(1391, ReplyDownloadCloudDocument);
+			RegisterHandler(50946, ReplyUploadCloudDocument);
+			RegisterHandler(15988, ReplySyncCloudDocument);
+		}
+
+    #region Message Handlers
+    private void ReplyCreateAccount(NetIncomingMessage im) {
+			var result = (AccountResult) im.ReadInt32();
+			if (ReplyCreateAccountEvent != null) {
+				ReplyCreateAccountEvent(result);
+			}
+		}
+
+    private void ReplyLogin(NetIncomingMessage im) {
+			var result = (LoginResult) im.ReadInt32();
+			var reply = (LoginReplyMessage) im.ReadObject(typeof(LoginReplyMessage));
+			if (ReplyLoginEvent != null) {
+				ReplyLoginEvent(result, reply);
+			}
+		}
+
+    private void ReplyLogout(NetIncomingMessage im) {
+			var result = (LoginResult) im.ReadInt32();
+			if (ReplyLogoutEvent != null) {
+				ReplyLogoutEvent(result);
+			}
+		}
+
+    private void ReplyReconnect(NetIncomingMessage im) {
+			var result = (LoginResult) im.ReadInt32();
+			if (ReplyReconnectEvent != null) {
+				ReplyReconnectEvent(result);
+			}
+		}
+
+    private void ReplyGetServerVersion(NetIncomingMessage im) {
+			var versionCode = im.ReadInt32();
+			if (ReplyGetServerVersionEvent != null) {
+				ReplyGetServerVersionEvent(versionCode);
+			}
+		}
+
+    private void ReplySetUsername(NetIncomingMessage im) {
+			var result = (AccountResult) im.ReadInt32();
+			if (ReplySetUsernameEvent != null) {
+				ReplySetUsernameEvent(result);
+			}
+		}
+
+    private void ReplySetUserIcon(NetIncomingMessage im) {
+			var result = (AccountResult) im.ReadInt32();
+			if (ReplySetUserIconEvent != null) {
+				ReplySetUserIconEvent(result);
+			}
+		}
+
+    private void ReplySetPlayerLevel(NetIncomingMessage im) {
+			var result = (GameStateResult) im.ReadInt32();
+			if (ReplySetPlayerLevelEvent != null) {
+				ReplySetPlayerLevelEvent(result);
+			}
+		}
+
+    private void ReplySetDeviceToken(NetIncomingMessage im) {
+			var result = (AccountResult) im.ReadInt32();
+			if (ReplySetDeviceTokenEvent != null) {
+				ReplySetDeviceTokenEvent(result);
+			}
+		}
+
+    private void ReplySetPlatformInfo(NetIncomingMessage im) {
+			var result = (AccountResult) im.ReadInt32();
+			if (ReplySetPlatformInfoEvent != null) {
+				ReplySetPlatformInfoEvent(result);
+			}
+		}
+
+		private void PushAccountData(NetIncomingMessage im) {
+			var buf = im as NetBuffer;
+			if (PushAccountDataEvent != null) {
+				PushAccountDataEvent(buf);
+			}
+		}
+
+    private void PushGameStateData(NetIncomingMessage im) {
+			var buf = im as NetBuffer;
+			if (PushGameStateDataEvent != null) {
+				PushGameStateDataEvent(buf);
+			}
+		}
+
+		private void PushMailboxData(NetIncomingMessage im) {
+			var buf = im as NetBuffer;
+			if (PushMailboxDataEvent != null) {
+				PushMailboxDataEvent(buf);
+			}
+		}
+
+		private void PushSocialData(NetIncomingMessage im) {
+			var buf = im as NetBuffer;
+			if (PushSocialDataEvent != null) {
+				PushSocialDataEvent(buf);
+			}
+		}
+
+		private void PushSystemEvent(NetIncomingMessage im) {
+			var msg = (SystemEventMessage) im.ReadObject(typeof(SystemEventMessage));
+			if (PushSystemEventEvent != null) {
+				PushSystemEventEvent(msg);
+			}
+		}
+
+    private void ReplyReadMail(NetIncomingMessage im) {
+			var result = (MailResult) im.ReadInt32();
+      var mailID = im.ReadInt32();
+			if (ReplyReadMailEvent != null) {
+				ReplyReadMailEvent(result, mailID);
+			}
+		}
+
+    private void ReplySendServiceMail(NetIncomingMessage im) {
+			var result = (ServiceMailResult) im.ReadInt32();
+			if (ReplySendServiceMailEvent != null) {
+				ReplySendServiceMailEvent(result);
+			}
+		}
+
+		private void ReplyDownloadCloudDocument(NetIncomingMessage im) {
+			var result = (CloudStorageResult) im.ReadInt32();
+			var package = (CloudDocumentPackage) im.ReadObject(typeof(CloudDocumentPackage));
+			if (ReplyDownloadCloudDocumentEvent != null) {
+				ReplyDownloadCloudDocumentEvent(result, package);
+			}
+		}
+
+    private void ReplyUploadCloudDocument(NetIncomingMessage im) {
+			var result = (CloudStorageResult) im.ReadInt32();
+			if (ReplyUploadCloudDocumentEvent != null) {
+				ReplyUploadCloudDocumentEvent(result);
+			}
+		}
+
+    private void ReplySyncCloudDocument(NetIncomingMessage im) {
+			var result = (CloudStorageResult) im.ReadInt32();
+			if (ReplySyncCloudDocumentEvent != null) {
+				ReplySyncCloudDocumentEvent(result);
+			}
+		}
+    #endregion
+
+    #region Message Dispatchers
+		public void RaiseReplyCreateAccountEvent(AccountResult result)
+    {
+			if (ReplyCreateAccountEvent != null) {
+				ReplyCreateAccountEvent(result);
+			}
+		}
+
+    public void RaiseReplyLoginEvent(LoginResult result, LoginReplyMessage reply)
+    {
+			if (ReplyLoginEvent != null) {
+				ReplyLoginEvent(result, reply);
+			}
+		}
+
+    public void RaiseReplyLogoutEvent(LoginResult result)
+    {
+			if (ReplyLogoutEvent != null) {
+				ReplyLogoutEvent(result);
+			}
+		}
+
+    public void RaiseReplyReconnectEvent(LoginResult result)
+    {
+			if (ReplyReconnectEvent != null) {
+				ReplyReconnectEvent(result);
+			}
+		}
+
+
+    public void RaiseReplyGetServerVersionEvent(int versionCode)
+    {
+			if (ReplyGetServerVersionEvent != null) {
+				ReplyGetServerVersionEvent(versionCode);
+			}
+		}
+
+    public void RaiseReplySetUsernameEvent(AccountResult result) {
+      if (ReplySetUsernameEvent != null) {
+        ReplySetUsernameEvent(result);
+      }
+    }
+
+    public void RaiseReplySetUserIconEvent(AccountResult result)
+    {
+			if (ReplySetUserIconEvent != null) {
+				ReplySetUserIconEvent(result);
+			}
+		}
+
+    public void RaiseReplySetPlayerLevelEvent(GameStateResult result)
+    {
+			if (ReplySetPlayerLevelEvent != null) {
+				ReplySetPlayerLevelEvent(result);
+			}
+		}
+
+    public void RaiseReplySetDeviceTokenEvent(AccountResult result)
+    {
+			if (ReplySetDeviceTokenEvent != null) {
+				ReplySetDeviceTokenEvent(result);
+			}
+		}
+
+    public void RaiseReplySetPlatformInfoEvent(AccountResult result)
+    {
+			if (ReplySetPlatformInfoEvent != null) {
+				ReplySetPlatformInfoEvent(result);
+			}
+		}
+
+		public void RaisePushAccountDataEvent(NetBuffer buffer)
+    {
+			if (PushAccountDataEvent != null) {
+				PushAccountDataEvent(buffer);
+			}
+		}
+
+    public void RaisePushGameStateDataEvent(NetBuffer buffer)
+    {
+			if (PushGameStateDataEvent != null) {
+				PushGameStateDataEvent(buffer);
+			}
+		}
+
+		public void RaisePushMailboxDataEvent(NetBuffer buffer)
+    {
+			if (PushMailboxDataEvent != null) {
+				PushMailboxDataEvent(buffer);
+			}
+		}
+
+		public void RaisePushSocialDataEvent(NetBuffer buffer)
+    {
+			if (PushSocialDataEvent != null) {
+				PushSocialDataEvent(buffer);
+			}
+		}
+
+		public void RaisePushSystemEventEvent(SystemEventMessage msg)
+    {
+			if (PushSystemEventEvent != null) {
+				PushSystemEventEvent(msg);
+			}
+		}
+
+    public void RaiseReplyReadMailEvent(MailResult result, int mailID)
+    {
+			if (ReplyReadMailEvent != null) {
+        ReplyReadMailEvent(result, mailID);
+			}
+		}
+
+    public void RaiseReplySendServiceMailEvent(ServiceMailResult result)
+    {
+			if (ReplySendServiceMailEvent != null) {
+				ReplySendServiceMailEvent(result);
+			}
+		}
+
+		public void RaiseReplyDownloadCloudDocumentEvent(CloudStorageResult result, CloudDocumentPackage package)
+    {
+			if (ReplyDownloadCloudDocumentEvent != null) {
+				ReplyDownloadCloudDocumentEvent(result, package);
+			}
+		}
+
+    public void RaiseReplyUploadCloudDocumentEvent(CloudStorageResult result)
+    {
+			if (ReplyUploadCloudDocumentEvent != null) {
+				ReplyUploadCloudDocumentEvent(result);
+			}
+		}
+
+    public void RaiseReplySyncCloudDocumentEvent(CloudStorageResult result)
+    {
+			if (ReplySyncCloudDocumentEvent != null) {
+				ReplySyncCloudDocumentEvent(result);
+			}
+		}
+
+    #endregion
+
+    public IServerNetworkService ServerService
+    {
+      get { return serverService; }
+      set { serverService = value; }
+    }
+
+		private class Nested {
+			static Nested() {
+			}
+
+			internal static readonly ClientNetworkService instance = new ClientNetworkService();
+		}
+
+	  public static ClientNetworkService Instance {
+		  get { return Nested.instance; }
+	  }
+	}
+}
