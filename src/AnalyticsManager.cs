@@ -11,12 +11,6 @@ using System.Collections.Generic;
 using Gravity;
 using UnityEngine;
 
-public enum AnalyticsProviderType
-{
-    VIGame,
-    Max,
-}
-
 public class AnalyticsManager : MonoBehaviour
 {
     /// <summary>

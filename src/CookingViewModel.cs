@@ -5,9 +5,6 @@ using Gravity.DataBinding;
 using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
-using Gravity.Agent;
-using KingdomCfgTable;
-using LitJson;
 
 public class CookingViewModel : BindableMonoBehaviour
 {

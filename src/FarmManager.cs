@@ -1,4 +1,3 @@
-using Gravity.Audio;
 using Gravity.Farm;
 using System.Collections.Generic;
 using UnityEngine;

@@ -556,14 +556,14 @@ public class SkinItemModel : Gravity.DataBinding.BindableObject
     }
 
     /// <summary>
-    /// CatSkin items count as unlocked as soon as the player's gold covers the price. Other skins
+    /// Decoration skins count as unlocked as soon as the player's gold covers the price. Other skins
     /// read the inventory unlock state loaded in the constructor.
     /// </summary>
     public bool IsUnlock
     {
         get {
 
-            if (this.nestData.category == ItemType.CatSkin)
+            if (this.nestData.category == SkinCategory.Decorate)
             {
                 return PlayerCharacter.Instance.Gold >= this.nestData.price;
             }
@@ -603,9 +603,9 @@ public class SkinItemModel : Gravity.DataBinding.BindableObject
     public SkinItemModel(FarmSkinItemData _nestData)
     {
         nestData = _nestData;
-        // Only non-CatSkin skins read their state from the inventory; CatSkin items never set
+        // Only non-decoration skins read their state from the inventory; decoration skins never set
         // nestState, and IsUnlock does not read it for them.
-        if (nestData.category != ItemType.CatSkin)
+        if (nestData.category != SkinCategory.Decorate)
         {
             BagManager.Instance.InventoryMsg.SkinItems.TryGetValue(this.nestData.id, out this.nestState);
         }

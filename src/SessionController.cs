@@ -242,7 +242,7 @@ public class SessionController : MonoBehaviour
     void OnReplyReconnectEvent(LoginResult result)
     {
         logger.Info ("Onreconnect: {0}", result);
-        if (result == LoginResult.kSuccess)
+        if (result == LoginResult.Success)
         {
             currentState = SessionState.Login;
             hasLoggedIn = true;
@@ -264,7 +264,7 @@ public class SessionController : MonoBehaviour
     void OnReplyLoginEvent(LoginResult result, LoginReplyMessage replyMsg)
     {
         logger.Info("OnLogin: {0}", result);
-        if (result == LoginResult.kSuccess)
+        if (result == LoginResult.Success)
         {
             currentState = SessionState.Login;
             hasLoggedIn = true;
@@ -285,7 +285,7 @@ public class SessionController : MonoBehaviour
     {
         logger.Info("OnLogout: {0}", result);
 
-        if (result == LoginResult.kSuccess)
+        if (result == LoginResult.Success)
         {
             currentState = SessionState.Logout;
             hasLoggedIn = false;

@@ -64,6 +64,8 @@ public class Species : BindableMonoBehaviour, ISpeciesActionReceive
  
     void Start()
     {
+        // The progress bar is a child of the species' view; nothing else assigns it.
+        if (Process == null) Process = GetComponentInChildren<ProcessControl>();
         InitState();
         selectList = new ObservableList<SpeciesSelectItemModel>();
         var models = GameDataSet.Instance.GetSpeciesItemData(FarmManager.Instance.farmSystemType);
@@ -113,7 +115,8 @@ public class Species : BindableMonoBehaviour, ISpeciesActionReceive
         }
         AddButton++;
         FarmManager.Instance.CloseSpeciesSelect();
-        if (CurrentAction == SpeciesAction.Plant)
+        // Every sequence starts with ChooseSpecies: that is when the species picker opens.
+        if (CurrentAction == SpeciesAction.ChooseSpecies)
         {
             SelectPanel = true;
             return;

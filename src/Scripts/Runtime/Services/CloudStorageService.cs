@@ -107,7 +107,7 @@ namespace Gravity.Farm
 
         private void OnReplySyncCloudDocument(CloudStorageResult result)
         {
-            if (result != CloudStorageResult.Ok)
+            if (result != CloudStorageResult.Success)
             {
                 Debug.LogErrorFormat("OnReplySyncCloudDocument, result={0}", result);
 
@@ -124,7 +124,7 @@ namespace Gravity.Farm
 
         private void OnReplyUploadCloudDocument(CloudStorageResult result)
         {
-            if (result != CloudStorageResult.Ok)
+            if (result != CloudStorageResult.Success)
             {
                 Debug.LogErrorFormat("OnReplyUploadCloudDocument, result={0}", result);
 

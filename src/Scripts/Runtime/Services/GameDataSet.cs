@@ -1,9 +1,7 @@
 using Gravity.Farm;
-using Gravity.Farm.Shop;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Logger = Gravity.Farm.Logger;
 
 namespace Gravity.Farm
 {

@@ -526,7 +526,7 @@ namespace Gravity.Farm
             var productData = gameData.GetProductData(product.productID);
             switch (productData.itemRef.category)
             {
-                case ProductDataRef.Category.Shop:
+                case ProductDataRef.Category.ShopItem:
                     {
                         LocalAddShopItem(productData.itemRef.itemID);
                         break;
@@ -548,7 +548,7 @@ namespace Gravity.Farm
             var productData = gameData.GetProductData(product.productID);
             switch (productData.itemRef.category)
             {
-                case ProductDataRef.Category.Shop:
+                case ProductDataRef.Category.ShopItem:
                     {
                         clientService.RaiseReplyBuyShopItemEvent(InventoryResult.PurchaseFailed, productData.itemRef.itemID, error);
                         break;
@@ -571,7 +571,7 @@ namespace Gravity.Farm
             var productData = gameData.GetProductData(product.productID);
             switch (productData.itemRef.category)
             {
-                case ProductDataRef.Category.Shop:
+                case ProductDataRef.Category.ShopItem:
                     {
                         LocalAddShopItem(productData.itemRef.itemID);
                         clientService.RaiseReplyBuyShopItemEvent(InventoryResult.Success, productData.itemRef.itemID, "");
@@ -960,7 +960,7 @@ namespace Gravity.Farm
                 return;
             }
 
-            if (skinData.category == ItemType.None)
+            if (skinData.category == SkinCategory.Decorate)
             {
                 if (!CanAfford(CurrencyType.Gold, skinData.price))
                 {
@@ -1104,7 +1104,7 @@ namespace Gravity.Farm
                 var adsData = gameData.GetAdvertisementItemData(AdCategory.GetAvatar);
                 AdvertisementManager.Instance.Show(adsData.AdSceneID, adsData.ItemAdsType, result =>
                 {
-                    if (result == AdsResult.Success)
+                    if (result == AdsResult.Finished)
                     {
                         objectiveManager.PostEvent(KPIType.WatchVideoAdAmount, 1);
                         switch (itemType)
@@ -1439,7 +1439,7 @@ namespace Gravity.Farm
                 clientService.RaiseReplyViewAdEvent(ViewAdResult.NetworkNotReachable, Message);
                 return;
             }
-            if (result != AdsResult.Success)
+            if (result != AdsResult.Finished)
             {
                 clientService.RaiseReplyViewAdEvent(ViewAdResult.Failed, Message);
                 return;
@@ -1499,7 +1499,7 @@ namespace Gravity.Farm
             SyncState();
             SyncInventory();
 
-            clientService.RaiseReplyViewAdEvent(ViewAdResult.Finished, Message);
+            clientService.RaiseReplyViewAdEvent(ViewAdResult.Success, Message);
         }
 
         #endregion

@@ -1,0 +1,52 @@
+/*
+ * The start: plays Unity's part for the boot scene. It builds the scene, runs the frame loop,
+ * presses Start Game when the button shows and ends when the MainMenu scene is active.
+ */
+using System;
+using System.Linq;
+using Gravity.Farm;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        EngineHost.RegisterScene("MainMenu", () => { });
+        var startup = BootScene.Build();
+        var shown = -1;
+        startup.PropertyChanged += (sender, e) =>
+        {
+            var percent = (int)(startup.Progress * 100);
+            if (e.PropertyName == "Progress" && percent != shown)
+            {
+                shown = percent;
+                Console.WriteLine("Progress {0}%", percent);
+            }
+        };
+
+        if (!EngineHost.RunUntil(() => startup && startup.ShowStartGameButton, 3000))
+        {
+            Console.WriteLine("The Start Game button did not show.");
+            return 1;
+        }
+        Console.WriteLine("Start Game");
+        startup.StartGame.Execute(null);
+        if (!EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600))
+        {
+            Console.WriteLine("The MainMenu scene did not load.");
+            return 1;
+        }
+        EngineHost.RunFrames(5);
+
+        var player = PlayerCharacter.Instance.PlayerMsg;
+        Console.WriteLine("Scene {0}", SceneManager.GetActiveScene().name);
+        Console.WriteLine("Gold {0}, diamonds {1}", player.Gold, player.Diamond);
+        var farms = GameStateManager.Instance.StateMsg.FarmSystemStates.Values
+            .Where(farm => farm.UnlockState == UnlockState.Unlock).Select(farm => farm.FarmType.ToString());
+        Console.WriteLine("Unlocked farms: {0}", string.Join(", ", farms));
+        Application.Quit();
+        EngineHost.RunFrame();
+        return 0;
+    }
+}

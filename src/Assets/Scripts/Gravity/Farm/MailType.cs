@@ -1,0 +1,6 @@
+namespace Gravity.Farm
+{
+    public enum MailType
+    {
+    }
+}

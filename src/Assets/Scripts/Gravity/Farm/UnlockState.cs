@@ -1,0 +1,8 @@
+namespace Gravity.Farm
+{
+    public enum UnlockState
+    {
+        Lock = 0,
+        Unlock = 1,
+    }
+}

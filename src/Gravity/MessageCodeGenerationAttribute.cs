@@ -1,0 +1,20 @@
+using System;
+
+namespace Gravity
+{
+    /// <summary>
+    /// Marks a message class whose Serialize and Deserialize follow the slot layout of its setters.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class MessageCodeGenerationAttribute : Attribute
+    {
+        public bool Serialize { get; private set; }
+        public bool Deserialize { get; private set; }
+
+        public MessageCodeGenerationAttribute(bool serialize, bool deserialize)
+        {
+            Serialize = serialize;
+            Deserialize = deserialize;
+        }
+    }
+}

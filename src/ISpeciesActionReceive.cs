@@ -1,0 +1,9 @@
+using Gravity.Farm;
+
+/// <summary>
+/// Receives the care actions dropped on a species.
+/// </summary>
+public interface ISpeciesActionReceive
+{
+    void NotifyAction(SpeciesAction action);
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Gravity
+{
+    /// <summary>
+    /// Marks a Quaternion field to be edited as euler angles in the inspector.
+    /// </summary>
+    public class RotationAttribute : PropertyAttribute
+    {
+    }
+}
