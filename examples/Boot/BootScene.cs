@@ -33,17 +33,17 @@ public static class BootScene
     /// </summary>
     public static readonly string[,] DataList =
     {
-        { "Common/KPIConfig", "KPIContainer" },
-        { "Common/CurrencyItems", "CurrencyItemContainer" },
-        { "Common/FragmentItems", "FragmentItemContainer" },
-        { "Common/PackageItemData", "PackageItemContainer" },
-        { "Common/SpecialItemData", "SpecialItemContainer" },
-        { "Common/AdvertisementData", "AdvertisementContainer" },
-        { "Common/ShopItems", "ShopItemContainer" },
-        { "Common/ProductData", "ProductContainer" },
-        { "Common/FarmData", "FarmDataContainer" },
-        { "Common/SkinData", "SkinDataContainer" },
-        { "Local/NewUserData", "NewUserData" },
+        { "Common/KPIConfig", "Gravity.Farm.KPIContainer" },
+        { "Common/CurrencyItems", "Gravity.Farm.CurrencyItemContainer" },
+        { "Common/FragmentItems", "Gravity.Farm.FragmentItemContainer" },
+        { "Common/PackageItemData", "Gravity.Farm.PackageItemContainer" },
+        { "Common/SpecialItemData", "Gravity.Farm.SpecialItemContainer" },
+        { "Common/AdvertisementData", "Gravity.Farm.AdvertisementContainer" },
+        { "Common/ShopItems", "Gravity.Farm.ShopItemContainer" },
+        { "Common/ProductData", "Gravity.Farm.ProductContainer" },
+        { "Common/FarmData", "Gravity.Farm.FarmDataContainer" },
+        { "Common/SkinData", "Gravity.Farm.SkinDataContainer" },
+        { "Local/NewUserData", "Gravity.Farm.NewUserData" },
     };
 
     static T Add<T>(GameObject go) where T : Component
@@ -112,26 +112,28 @@ public static class BootScene
         guide.hintText = Add<Text>(new GameObject("HintText"));
         guide.hintText.transform.SetParent(guide.hintNode);
 
-        var startup = Inactive("Startup");
-        var download = Add<DownloadConfigTask>(Inactive("DownloadConfigTask", startup.transform));
-        var patch = Add<CheckPatchTask>(Inactive("CheckPatchTask", startup.transform));
+        // The controller's object comes after its workers, so in a frame it sees what they did.
+        var tasks = Inactive("Tasks");
+        var download = Add<DownloadConfigTask>(Inactive("DownloadConfigTask", tasks.transform));
+        var patch = Add<CheckPatchTask>(Inactive("CheckPatchTask", tasks.transform));
         patch.bundleUri = "AssetBundles";
         patch.messageBoxName = YesBox;
-        var preload = Add<DataPreloadTask>(Inactive("DataPreloadTask", startup.transform));
+        var preload = Add<DataPreloadTask>(Inactive("DataPreloadTask", tasks.transform));
         preload.messageBoxName = YesBox;
         preload.dataList = new List<DataPreloadTask.DataItem>();
         for (int i = 0; i < DataList.GetLength(0); i++)
         {
             preload.dataList.Add(new DataPreloadTask.DataItem { path = DataList[i, 0], typeName = DataList[i, 1] });
         }
-        var verify = Add<VerifyGameDoc>(Inactive("VerifyGameDoc", startup.transform));
+        var verify = Add<VerifyGameDoc>(Inactive("VerifyGameDoc", tasks.transform));
         verify.messageBoxName = YesBox;
-        var login = Add<GameLogin>(Inactive("GameLogin", startup.transform));
+        var login = Add<GameLogin>(Inactive("GameLogin", tasks.transform));
         login.messageBoxName = YesNoBox;
-        var loading = Add<SceneLoadingTask>(Inactive("SceneLoadingTask", startup.transform));
+        var loading = Add<SceneLoadingTask>(Inactive("SceneLoadingTask", tasks.transform));
         loading.sceneName = "MainMenu";
         login.loadingTask = loading;
 
+        var startup = Inactive("Startup");
         var controller = Add<StartupController>(startup);
         controller.loadingTask = loading;
         var workers = new MonoBehaviour[] { download, patch, preload, verify, login, loading };
@@ -143,7 +145,7 @@ public static class BootScene
         // One more than the tasks: the last call finds the queue empty and shows the Start Game button.
         controller.autoLoadingCount = workers.Length + 1;
 
-        foreach (var go in new[] { services, network, ui, tutorial })
+        foreach (var go in new[] { services, network, ui, tutorial, tasks })
         {
             go.SetActive(true);
         }

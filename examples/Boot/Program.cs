@@ -15,10 +15,10 @@ public static class Program
         EngineHost.RegisterScene("MainMenu", () => { });
         var startup = BootScene.Build();
         var shown = -1;
-        startup.PropertyChanged += (sender, e) =>
+        startup.PropertyChanged += (sender, property) =>
         {
             var percent = (int)(startup.Progress * 100);
-            if (e.PropertyName == "Progress" && percent != shown)
+            if (property == "Progress" && percent != shown)
             {
                 shown = percent;
                 Console.WriteLine("Progress {0}%", percent);
@@ -31,7 +31,7 @@ public static class Program
             return 1;
         }
         Console.WriteLine("Start Game");
-        startup.StartGame.Execute(null);
+        startup.StartGame.Execute();
         if (!EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600))
         {
             Console.WriteLine("The MainMenu scene did not load.");
@@ -42,8 +42,8 @@ public static class Program
         var player = PlayerCharacter.Instance.PlayerMsg;
         Console.WriteLine("Scene {0}", SceneManager.GetActiveScene().name);
         Console.WriteLine("Gold {0}, diamonds {1}", player.Gold, player.Diamond);
-        var farms = GameStateManager.Instance.StateMsg.FarmSystemStates.Values
-            .Where(farm => farm.UnlockState == UnlockState.Unlock).Select(farm => farm.FarmType.ToString());
+        var farms = GameStateManager.Instance.StateMsg.FarmStates.Values
+            .Where(farm => farm.IsUnlock).Select(farm => farm.FarmType.ToString());
         Console.WriteLine("Unlocked farms: {0}", string.Join(", ", farms));
         Application.Quit();
         EngineHost.RunFrame();

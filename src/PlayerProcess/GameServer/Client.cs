@@ -36,6 +36,7 @@ namespace Gravity.Farm {
 		private ClientNetworkService ()
     {
       handlers = new NetworkMessageHandlers();
+      RegisterHandlers();
     }
 
     private void RegisterHandler(ushort msgType, NetworkMessageDelegate handler) {

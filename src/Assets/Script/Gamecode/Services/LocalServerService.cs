@@ -76,6 +76,7 @@ namespace Gravity.Farm
 
             BeginMission();
             BeginInitAd();
+            DailyResetCountdownTask();
 
             // Update all state
             SavePlayer();

@@ -324,6 +324,7 @@ namespace Gravity.Farm
         private ClientService()
         {
             this.handlers = new NetworkMessageHandlers();
+            RegisterHandlers();
         }
         void RegisterHandler(ushort msgType, NetworkMessageDelegate handler)
         {

@@ -1,0 +1,7 @@
+namespace Gravity.Farm
+{
+    public enum LoginType
+    {
+        DeviceID = 0,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Gravity.Farm
+{
+    public enum MailResult
+    {
+        Success = 0,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Gravity.Farm
+{
+    public enum ServiceMailResult
+    {
+        Success = 0,
+    }
+}

@@ -1,0 +1,62 @@
+namespace Gravity.Farm
+{
+    /// <summary>
+    /// Codes of the game service's messages: requests from the client, then the replies and
+    /// pushes, whose names and numbers are ClientServiceMsgType's.
+    /// </summary>
+    public enum MessageKind : ushort
+    {
+        RequestCreateAccount = 1,
+        RequestLogin = 2,
+        RequestLogout = 3,
+        RequestSetUsername = 4,
+        RequestSetUserIcon = 5,
+        GetPlayerData = 6,
+        GetInventoryData = 7,
+        GetStateData = 8,
+        RequestBuyShopItem = 9,
+        RequestBuyItem = 10,
+        RequestGetViewAdCountDown = 11,
+        RequestViewAd = 12,
+        RequestSetTutorialState = 13,
+        RequestGetTutorialState = 14,
+        RequestSetTutorialFlag = 15,
+        RequestGetTutorialFlag = 16,
+        RequestCompleteCurrentAction = 17,
+        RequestChooseSpeciesType = 18,
+        RequestSellProduct = 19,
+        RequestUnlockFarm = 20,
+        RequestUnlockSpecies = 21,
+        RequestSellSpecies = 22,
+        RequestSetSkin = 23,
+        RequestEnterRest = 24,
+        RequestEndRest = 25,
+        RequestUnlockSpeciesByVideo = 26,
+        RequestDoubleHarvest = 27,
+
+        NotifyError = (ushort)ClientServiceMsgType.NotifyError,
+        ReplyCreateAccount = (ushort)ClientServiceMsgType.ReplyCreateAccount,
+        ReplyLogin = (ushort)ClientServiceMsgType.ReplyLogin,
+        ReplyLogout = (ushort)ClientServiceMsgType.ReplyLogout,
+        ReplySetUsername = (ushort)ClientServiceMsgType.ReplySetUsername,
+        ReplySetUserIcon = (ushort)ClientServiceMsgType.ReplySetUserIcon,
+        PushPlayerData = (ushort)ClientServiceMsgType.PushPlayerData,
+        PushInventoryData = (ushort)ClientServiceMsgType.PushInventoryData,
+        PushStateData = (ushort)ClientServiceMsgType.PushStateData,
+        ReplyBuyShopItem = (ushort)ClientServiceMsgType.ReplyBuyShopItem,
+        ReplyBuyItem = (ushort)ClientServiceMsgType.ReplyBuyItem,
+        ReplyGetViewAdCountDown = (ushort)ClientServiceMsgType.ReplyGetViewAdCountDown,
+        ReplyViewAd = (ushort)ClientServiceMsgType.ReplyViewAd,
+        ReplySetTutorialState = (ushort)ClientServiceMsgType.ReplySetTutorialState,
+        ReplyGetTutorialState = (ushort)ClientServiceMsgType.ReplyGetTutorialState,
+        ReplySetTutorialFlag = (ushort)ClientServiceMsgType.ReplySetTutorialFlag,
+        ReplyGetTutorialFlag = (ushort)ClientServiceMsgType.ReplyGetTutorialFlag,
+        ReplyCompleteCurrentAction = (ushort)ClientServiceMsgType.ReplyCompleteCurrentAction,
+        ReplyChooseSpeciesType = (ushort)ClientServiceMsgType.ReplyChooseSpeciesType,
+        ReplySellProduct = (ushort)ClientServiceMsgType.ReplySellProduct,
+        ReplyUnlockFarm = (ushort)ClientServiceMsgType.ReplyUnlockFarm,
+        ReplyUnlockSpecies = (ushort)ClientServiceMsgType.ReplyUnlockSpecies,
+        ReplySellSpecies = (ushort)ClientServiceMsgType.ReplySellSpecies,
+        ReplySetSkin = (ushort)ClientServiceMsgType.ReplySetSkin,
+    }
+}

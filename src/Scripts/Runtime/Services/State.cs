@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using System.Linq;
+using Lidgren.Network;
+
+namespace Gravity.Farm
+{
+    /// <summary>
+    /// The server's game state document: the state message plus the tutorial progress, which the
+    /// client asks for on its own.
+    /// </summary>
+    public class State : StateMessageEx
+    {
+        private int tutorialState;
+        public int TutorialState
+        {
+            get { return tutorialState; }
+            set { tutorialState = value; }
+        }
+
+        private uint tutorialFlag;
+        public uint TutorialFlag
+        {
+            get { return tutorialFlag; }
+            set { tutorialFlag = value; }
+        }
+
+        /// <summary>
+        /// The state of the farm of that type, or null when there is none.
+        /// </summary>
+        public FarmSystemState GetFarmSystemState(FarmSystemType farmType)
+        {
+            return FarmStates.Values.FirstOrDefault(x => x.FarmType == farmType);
+        }
+
+        /// <summary>
+        /// The species slots of a farm, in id order.
+        /// </summary>
+        public List<SpeciesState> GetSpeciesStates(FarmSystemType farmType)
+        {
+            return SpeciesStates.Values.Where(x => x.Farm == farmType).OrderBy(x => x.Id).ToList();
+        }
+
+        /// <summary>
+        /// The entries changed since the previous call, as the client's StateMessage reads them.
+        /// </summary>
+        public NetBuffer GetMessageBuffer()
+        {
+            var buffer = new NetBuffer();
+            Serialize(buffer);
+            return buffer;
+        }
+    }
+}
