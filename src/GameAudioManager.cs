@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Plays the game's named sounds. A single audio plays once at a time: asking for it again while
-/// it plays does not start it twice, and StopSingleAudio ends it.
+/// Keeps the game's named sounds playing. A single audio plays once at a time: asking for it again
+/// while it plays does not start it twice, and StopSingleAudio ends it. The engine stand-in has no
+/// audio output, so playing is the record kept here.
 /// </summary>
 public class GameAudioManager : MonoBehaviour
 {

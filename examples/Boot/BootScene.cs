@@ -62,7 +62,10 @@ public static class BootScene
         return go;
     }
 
-    public static StartupController Build()
+    /// <summary>
+    /// Builds the scene; with startLogin the offline StartLogin worker stands where GameLogin is.
+    /// </summary>
+    public static StartupController Build(bool startLogin = false)
     {
         var services = Inactive("Services");
         Add<MasterServer>(services).cdnUrl = CdnUrl;
@@ -127,11 +130,20 @@ public static class BootScene
         }
         var verify = Add<VerifyGameDoc>(Inactive("VerifyGameDoc", tasks.transform));
         verify.messageBoxName = YesBox;
-        var login = Add<GameLogin>(Inactive("GameLogin", tasks.transform));
-        login.messageBoxName = YesNoBox;
         var loading = Add<SceneLoadingTask>(Inactive("SceneLoadingTask", tasks.transform));
         loading.sceneName = "MainMenu";
-        login.loadingTask = loading;
+        MonoBehaviour login;
+        if (startLogin)
+        {
+            login = Add<StartLogin>(Inactive("StartLogin", tasks.transform));
+        }
+        else
+        {
+            var gameLogin = Add<GameLogin>(Inactive("GameLogin", tasks.transform));
+            gameLogin.messageBoxName = YesNoBox;
+            gameLogin.loadingTask = loading;
+            login = gameLogin;
+        }
 
         var startup = Inactive("Startup");
         var controller = Add<StartupController>(startup);

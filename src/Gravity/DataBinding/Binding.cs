@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using UnityEngine;
 
 namespace Gravity.DataBinding
 {
@@ -36,7 +37,7 @@ namespace Gravity.DataBinding
         {
             Unbind();
             this.source = source;
-            Refresh();
+            SafeRefresh();
         }
 
         public void Unbind()
@@ -50,7 +51,7 @@ namespace Gravity.DataBinding
             int index = observed.IndexOf(sender as INotifyPropertyChanged);
             if (index >= 0 && (string.IsNullOrEmpty(propertyName) || propertyName == path[index]))
             {
-                Refresh();
+                SafeRefresh();
             }
         }
 
@@ -92,6 +93,24 @@ namespace Gravity.DataBinding
                 }
             }
             targetProperty.SetValue(target, ConvertTo(current, targetProperty.PropertyType));
+        }
+
+        /// <summary>
+        /// A source that cannot give its value yet (a getter that fails) or a value of the wrong kind
+        /// is reported, and the target keeps its value.
+        /// </summary>
+        private void SafeRefresh()
+        {
+            try
+            {
+                Refresh();
+            }
+            catch (Exception e) when (e is TargetInvocationException || e is InvalidCastException ||
+                                      e is FormatException || e is OverflowException)
+            {
+                Debug.LogWarning(string.Format("Binding {0} -> {1}: {2}", string.Join(".", path), targetProperty.Name,
+                    (e.InnerException ?? e).Message));
+            }
         }
 
         private static bool TryGetMember(object obj, string name, out object value)

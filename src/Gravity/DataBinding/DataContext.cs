@@ -89,7 +89,7 @@ namespace Gravity.DataBinding
             }
         }
 
-        void Awake()
+        void Start()
         {
             if (!string.IsNullOrEmpty(sourceName))
             {

@@ -63,15 +63,12 @@ namespace Gravity.Farm
                 client = new NetClient(new NetPeerConfiguration(AppIdentifier));
             }
 
-            if (localServer == null)
+            // The ServerManager lives until the game quits, when it shuts its server down; a new
+            // start then brings a new server.
+            if (!serverManager)
             {
                 localServer = new LocalServer();
                 localServer.Init();
-            }
-
-            // Unity-style test: a ServerManager destroyed with its scene objects is made again.
-            if (!serverManager)
-            {
                 serverManager = ServerManager.Create(localServer);
             }
 

@@ -36,8 +36,12 @@ namespace Gravity.Farm
             }
         }
 
+        /// <summary>
+        /// A stopped worker starts again when new work comes.
+        /// </summary>
         public void DoWork()
         {
+            Start();
             lock (sync)
             {
                 pending = true;
