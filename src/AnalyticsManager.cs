@@ -92,9 +92,11 @@ public class AnalyticsManager : MonoBehaviour
         currentProvider = new DummyAnalytisProvider();
         currentProvider.EnableDebug = enableDebug;
 
-
-        currentProvider = new DummyAnalytisProvider();
-        currentProvider.EnableDebug = enableDebug;
+        if (providerType == AnalyticsProviderType.VIGame)
+        {
+            currentProvider = new VIAnalyticsProvider();
+            currentProvider.EnableDebug = enableDebug;
+        }
     }
 
     /// <summary>

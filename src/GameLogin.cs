@@ -3,7 +3,8 @@
  * networking, requests inventory, player and state data one frame apart, then connects. Network
  * callbacks then move through the version check and the login, plus account creation for an
  * unknown device. A ten-second timeout starts on connect. Every failure path runs ChangeToOffline,
- * which starts the local server and marks the task done, and Progress follows the current state.
+ * which starts the local server and marks the task done; a successful login also begins the game on
+ * the local server, and the tutorial flag reply marks the task done. Progress follows the state.
  */
 using Gravity;
 using Gravity.DataBinding;
@@ -139,6 +140,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
         ClientNetworkService.Instance.ReplyLoginEvent += Instance_ReplyLoginEvent;
         ClientNetworkService.Instance.ReplyCreateAccountEvent += Instance_ReplyCreateAccountEvent;
         ClientNetworkService.Instance.ReplyGetServerVersionEvent += Instance_ReplyGetServerVersionEvent;
+        ClientService.Instance.ReplyGetTutorialFlagEvent += Instance_ReplyGetTriggerTutorialStateEvent;
 
         ConnectionController.Instance.ConnectionTimeout += OnConnectionTimeout;
         ConnectionController.Instance.Connected += OnConnected;
@@ -162,6 +164,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
         ClientNetworkService.Instance.ReplyLoginEvent -= Instance_ReplyLoginEvent;
         ClientNetworkService.Instance.ReplyCreateAccountEvent -= Instance_ReplyCreateAccountEvent;
         ClientNetworkService.Instance.ReplyGetServerVersionEvent -= Instance_ReplyGetServerVersionEvent;
+        ClientService.Instance.ReplyGetTutorialFlagEvent -= Instance_ReplyGetTriggerTutorialStateEvent;
 
         if (ConnectionController.Instance != null)
         {
@@ -231,6 +234,9 @@ public class GameLogin : BindableMonoBehaviour, ITask
         ClientNetworkService.Instance.ServerService.SetPlatformInfo(info);
         CurrentState = State.EnterGame;
         StopTimeout();
+        // The game is still played through the local server; its tutorial flag reply ends the task.
+        LocalServerService.Instance.BeginGame();
+        ClientService.Instance.ServerService.GetTutorialFlag();
     }
     void Instance_ReplyCreateAccountEvent(AccountResult result)
     {

@@ -20,8 +20,9 @@ public class LayEggsViewModel : BindableMonoBehaviour
     private ObservableList<HenHouseItemModel> henHouseItemModelList;
     private HenHouseItemModel selectHenHouseItemModel;
 
-    public RectTransform HenHandRecTransform { get; private set; }
-    public RectTransform NestHandRecTransform { get; private set; }
+    // The guide hands are scene objects set in the inspector: nothing else assigns them.
+    public RectTransform HenHandRecTransform;
+    public RectTransform NestHandRecTransform;
 
     #region Command
 

@@ -41,7 +41,7 @@ public class SessionController : MonoBehaviour
     /// </summary>
     bool hasLoggedIn;
     /// <summary>
-    /// DoReconnect sends its request only while this is true.
+    /// Set by a successful login; DoReconnect sends its request only while this is true.
     /// </summary>
     bool startGameLoggedIn;
 
@@ -79,11 +79,14 @@ public class SessionController : MonoBehaviour
     void Awake()
     {
         connectionController = GetComponent<ConnectionController>();
-        // Requires a ConnectionController on the same GameObject; the handlers are detached again
-        // in OnDestroy.
+        // Requires a ConnectionController on the same GameObject; the handlers, and the reply
+        // handlers on ClientNetworkService, are detached again in OnDestroy.
         connectionController.Connected += OnConnected;
         connectionController.Disconnected += OnDisconnected;
         connectionController.Reconnected += OnReconnected;
+        ClientNetworkService.Instance.ReplyLoginEvent += OnReplyLoginEvent;
+        ClientNetworkService.Instance.ReplyLogoutEvent += OnReplyLogoutEvent;
+        ClientNetworkService.Instance.ReplyReconnectEvent += OnReplyReconnectEvent;
     }
 
     void OnDestroy()
@@ -91,6 +94,9 @@ public class SessionController : MonoBehaviour
         connectionController.Connected -= OnConnected;
         connectionController.Disconnected -= OnDisconnected;
         connectionController.Reconnected -= OnReconnected;
+        ClientNetworkService.Instance.ReplyLoginEvent -= OnReplyLoginEvent;
+        ClientNetworkService.Instance.ReplyLogoutEvent -= OnReplyLogoutEvent;
+        ClientNetworkService.Instance.ReplyReconnectEvent -= OnReplyReconnectEvent;
     }
 
     public void Login()
@@ -268,6 +274,7 @@ public class SessionController : MonoBehaviour
         {
             currentState = SessionState.Login;
             hasLoggedIn = true;
+            startGameLoggedIn = true;
             loginToken = replyMsg.loginToken;
             if (LoggedIn != null)
             {

@@ -25,7 +25,9 @@ public class SetCanvasBounds : MonoBehaviour
     }
 
     void Start()
-    {}
+    {
+        ApplySafeArea(GetSafeArea());
+    }
 
     void ApplySafeArea(Rect area)
     {

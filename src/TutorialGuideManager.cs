@@ -455,6 +455,8 @@ public class TutorialGuideManager : MonoBehaviour
             conditionTutorialConfig = new List<ConditionTutorialStageState>();
             unlockSystemData = new List<UnlockSystemConfig>();
         }
+        // Built here too, because a flag reply (an online login asks for one) may come before Init.
+        SetupTutorialStageState();
         instance = this;
         RegisterClientService();
     }

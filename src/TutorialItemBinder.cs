@@ -797,7 +797,7 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
                     transformItem.fxLayerIndex = particles.gameObject.layer;
                 }
 
-                hightLightItemDic.Add(item, transformItem);
+                hightLightItemDic[item] = transformItem;
 
                 var targetPosition = tutorialGuideMgr.TransformPosition(item.transform.position, canvasCamera);
                 tutorialGuideMgr.SetPositionIgnoreHand(targetPosition, item.transform, false);

@@ -10,6 +10,14 @@ using UnityEngine.SceneManagement;
 
 public static class Program
 {
+    /// <summary>
+    /// Runs frames about a millisecond apart, so that the network keeps up with the engine clock.
+    /// </summary>
+    static bool RunUntil(Func<bool> condition, int maxFrames)
+    {
+        return EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(1); return condition(); }, maxFrames);
+    }
+
     public static int Main(string[] args)
     {
         EngineHost.RegisterScene("MainMenu", () => { });
@@ -25,14 +33,14 @@ public static class Program
             }
         };
 
-        if (!EngineHost.RunUntil(() => startup && startup.ShowStartGameButton, 3000))
+        if (!RunUntil(() => startup && startup.ShowStartGameButton, 3000))
         {
             Console.WriteLine("The Start Game button did not show.");
             return 1;
         }
         Console.WriteLine("Start Game");
         startup.StartGame.Execute();
-        if (!EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600))
+        if (!RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 600))
         {
             Console.WriteLine("The MainMenu scene did not load.");
             return 1;

@@ -1,6 +1,7 @@
 // Stands in for the phone SDK bridge Gravity.Platform.Android.WBServiceProvider (ads, analytics,
 // cross-promotion). Every ad scene is ready; an opened ad plays through and, on the next frame,
-// reports a successful open result and then its Closed status. Analytics events go to the log.
+// reports a successful open result and then its Closed status. Opened and closed ad scenes and
+// analytics events go to the log.
 // The cross-promotion list is empty unless SetPromoteApps configured one.
 using System;
 using System.Collections.Generic;
@@ -59,6 +60,7 @@ namespace Gravity.Platform.Android
 
         public void OpenAds(string adSceneID)
         {
+            Debug.Log("[Ads] open " + adSceneID);
             openingAds.Add(adSceneID);
             PlatformCallbacks.Post(() =>
             {
@@ -80,6 +82,7 @@ namespace Gravity.Platform.Android
 
         public void CloseAds(string adSceneID)
         {
+            Debug.Log("[Ads] close " + adSceneID);
             openingAds.Remove(adSceneID);
         }
 

@@ -34,13 +34,5 @@ namespace Gravity.DataBinding
                 handler(this, propertyName);
             }
         }
-
-        /// <summary>
-        /// An empty property name tells the bindings that every property may have changed.
-        /// </summary>
-        protected void NotifyAllPropertiesChanged()
-        {
-            NotifyPropertyChanged(string.Empty);
-        }
     }
 }

@@ -110,7 +110,19 @@ namespace Gravity.Farm
         {
             if (client != null && client.Status != NetPeerStatus.NotRunning)
             {
+                // Lidgren 1.0.2 fails on its own thread when a peer shuts down while acknowledgements
+                // are queued on a connection, so the connection is ended first; the shutdown is then
+                // waited for, so that Start may follow at once (0.2 s at most each).
+                Disconnect();
+                for (int i = 0; i < 100 && client.ServerConnection != null; i++)
+                {
+                    NetUtility.Sleep(2);
+                }
                 client.Shutdown("Shutdown");
+                for (int i = 0; i < 100 && client.Status != NetPeerStatus.NotRunning; i++)
+                {
+                    NetUtility.Sleep(2);
+                }
             }
         }
 

@@ -29,6 +29,7 @@ namespace Gravity.Farm
         private int uploadCounter;
 
         private WorkerThread worker;
+        private SessionController session;
 
         private Timer timer;
         private Stopwatch sw;
@@ -64,11 +65,67 @@ namespace Gravity.Farm
 
             jdp = new JsonDiffPatch();
             sw = new Stopwatch();
+
+            // Requires the SessionController on the same GameObject: a login downloads the
+            // server's package, a logout or a disconnect shuts the service down.
+            session = GetComponent<SessionController>();
+            session.LoggedIn += OnLoggedIn;
+            session.LoggedOut += OnLoggedOut;
+            var service = ClientNetworkService.Instance;
+            service.ReplyDownloadCloudDocumentEvent += OnReplyDownloadCloudDocument;
+            service.ReplyUploadCloudDocumentEvent += OnReplyUploadCloudDocument;
+            service.ReplySyncCloudDocumentEvent += OnReplySyncCloudDocument;
+        }
+
+        void OnDestroy()
+        {
+            OnLoggedOut();
+            var service = ClientNetworkService.Instance;
+            service.ReplyDownloadCloudDocumentEvent -= OnReplyDownloadCloudDocument;
+            service.ReplyUploadCloudDocumentEvent -= OnReplyUploadCloudDocument;
+            service.ReplySyncCloudDocumentEvent -= OnReplySyncCloudDocument;
+        }
+
+        void Update()
+        {
+            // Syncs every syncPeriod while syncing is enabled.
+            if (!initialized || !enableSync)
+            {
+                return;
+            }
+            timer.Update();
+            if (timer.IsEnd)
+            {
+                timer.Reset();
+                Sync();
+            }
         }
 
         void OnDisable()
         {
             instance = null;
+        }
+
+        private void OnLoggedIn()
+        {
+            ClientNetworkService.Instance.ServerService.DownloadCloudDocument();
+        }
+
+        private void OnLoggedOut()
+        {
+            if (initialized)
+            {
+                Shutdown();
+            }
+        }
+
+        private void OnReplyDownloadCloudDocument(CloudStorageResult result, CloudDocumentPackage package)
+        {
+            // Diffs start from the server's documents; a server without any takes the whole package.
+            if (result == CloudStorageResult.Success)
+            {
+                Initialize(package, package != null ? SyncMode.Diff : SyncMode.Full);
+            }
         }
 
         public void Initialize(CloudDocumentPackage serverPackage, SyncMode mode)

@@ -56,6 +56,10 @@ namespace Gravity.Farm
         public void Shutdown()
         {
             objectiveManager = null;
+            // The midnight reset ends with the game; the next BeginGame schedules its own.
+            if (dailyResetTask != null)
+                timeService.StopTask(dailyResetTask);
+            dailyResetTask = null;
 
             gameData = null;
             database.Shutdown();
@@ -517,6 +521,10 @@ namespace Gravity.Farm
                 iapManager.Products.AddProductData(product);
             }
             iapManager.Init();
+            // Init runs again for each new local server: subscribe once, so each store answer replies once.
+            iapManager.PurchaseSucceeded -= OnPurchaseSucceeded;
+            iapManager.PurchaseFailed -= OnPurchaseFailed;
+            iapManager.RestoreProductItem -= OnRestoreProductItem;
             iapManager.PurchaseSucceeded += OnPurchaseSucceeded;
             iapManager.PurchaseFailed += OnPurchaseFailed;
             iapManager.RestoreProductItem += OnRestoreProductItem;
