@@ -581,8 +581,8 @@ public class SkinItemModel : Gravity.DataBinding.BindableObject
 
     private Drag drag;
     /// <summary>
-    /// Wiring is set up on each assignment: the drag event goes to OnDragStart and the click event
-    /// goes to OnDragEnd.
+    /// Wiring is set up on each assignment: the drag event goes to OnDragStart and the end of the
+    /// drag goes to OnDragEnd.
     /// </summary>
     public Drag Drag { 
         get => drag; 
@@ -591,7 +591,7 @@ public class SkinItemModel : Gravity.DataBinding.BindableObject
             if (drag != null)
             {
                 drag.OnDragEvent.AddListener(OnDragStart);
-                drag.OnClickEvent.AddListener(OnDragEnd);
+                drag.OnEndDragEvent.AddListener(OnDragEnd);
             }
         } 
     }

@@ -167,7 +167,34 @@ public static class FarmSceneHost
         cooking.globalContent = Node("GlobalContent", cooking.transform).transform;
         cooking.flyPos = Node("FlyPos", cooking.transform).transform;
         Node("DoubleMessage", root.transform, typeof(DoubleMessageViewModel));
+        var skins = Node("Skins", root.transform, typeof(FarmSkinControl));
+        foreach (var position in new[] { SkinPosition.Rail, SkinPosition.Spot1 })
+        {
+            Node(position + "Slot", skins.transform, typeof(RectTransform)).AddComponent<SkinLoad>().pos = position;
+        }
         root.SetActive(true);
+    }
+
+    /// <summary>The skin list's item view: its Drag joined to the model, as the view's binding does.</summary>
+    public static Drag SkinItemView(SkinItemModel model)
+    {
+        var drag = Node("SkinItem", null, typeof(Drag)).GetComponent<Drag>();
+        model.Drag = drag;
+        return drag;
+    }
+
+    /// <summary>One shell with its trigger; the tool that touches it has a collider of its own.</summary>
+    public static ShellTrigger BuildShell()
+    {
+        var root = new GameObject("Shells");
+        root.SetActive(false);
+        Node("ShellViewModel", root.transform, typeof(ShellViewModel));
+        var shell = Node("Shell", root.transform, typeof(RectTransform), typeof(DataContext), typeof(ShellItemModel));
+        shell.GetComponent<ShellItemModel>().shellParent = shell.transform;
+        var trigger = Node("Trigger", shell.transform, typeof(Collider2D)).AddComponent<ShellTrigger>();
+        trigger.durTime = 0.1f;
+        root.SetActive(true);
+        return trigger;
     }
 
     static string[] Names(string prefix, int count)
@@ -175,10 +202,8 @@ public static class FarmSceneHost
         return Enumerable.Range(0, count).Select(i => prefix + i).ToArray();
     }
 
-    static Collider2D Bottle;
-
     /// <summary>The bottle the clamp drops caterpillars into.</summary>
-    public static Component FruitBottle => Bottle;
+    public static Component FruitBottle => FruiterManager.Instance.BottleTransform;
 
     static FruiterManager.PositionType Positions(string name, Transform parent)
     {
@@ -259,7 +284,6 @@ public static class FarmSceneHost
         clamp.animationName = Names("Clamp", 4);
         var bottle = Node("Bottle", root.transform, typeof(RectTransform), typeof(Collider2D));
         bottle.tag = "Bottle";
-        Bottle = bottle.GetComponent<Collider2D>();
         clamp.bottleTransform = bottle.transform;
         manager.ClampControl = clamp;
         manager.ClampTransform = clamp.transform as RectTransform;
@@ -341,5 +365,17 @@ public static class FarmSceneHost
         model.HenFlyEvent.AddListener(fly => FlyTo(Target(), () => model.HenFlyComplete = true));
         root.SetActive(true);
         return model;
+    }
+
+    /// <summary>The rest lock, with the play and rest times of its inspector.</summary>
+    public static RestControl BuildRest(float gameDuration, float restDuration)
+    {
+        var go = new GameObject("Rest");
+        go.SetActive(false);
+        var rest = go.AddComponent<RestControl>();
+        rest.gameDuration = gameDuration;
+        rest.restDuration = restDuration;
+        go.SetActive(true);
+        return rest;
     }
 }

@@ -1,8 +1,8 @@
 using System.IO;
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using System.Threading;
 using Gravity.Farm;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using static FarmSceneHost;
@@ -33,8 +33,11 @@ public class FarmSceneTests
             EngineHost.RunFrames(100);
             Assert.Equal(PondCare[i], pond.CurrentAction);
             Until(game, () => pond.CurrentAction != PondCare[i]);
-            // The bar moves on with each care step, the last one filling it.
-            Until(game, () => pond.Process.slider.fillAmount == (i + 1) / 2f || i == 2);
+            // The bar (clean, sunshine, food) moves on to the next care step, full at food.
+            if (i < 2)
+            {
+                Until(game, () => pond.Process.slider.fillAmount == (i + 1) / 2f);
+            }
         }
         Assert.Equal(SpeciesAction.Invade, pond.CurrentAction);
 
@@ -176,13 +179,16 @@ public class FarmSceneTests
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    /// <summary>A new player who starts with this much gold.</summary>
-    static GameHost NewPlayerWithGold(long gold)
+    /// <summary>A new player whose data differs in these values.</summary>
+    static GameHost NewPlayerWith(params (string field, JToken value)[] values)
     {
         var assets = GameHost.CopyOfStreamingAssets();
         var path = Path.Combine(assets, "AssetBundles", "data", "local", "NewUserData.json");
         var data = JObject.Parse(File.ReadAllText(path));
-        data["player"]["Gold"] = gold;
+        foreach (var (field, value) in values)
+        {
+            data["player"][field] = value;
+        }
         File.WriteAllText(path, data.ToString());
         return new GameHost(streamingAssets: assets);
     }
@@ -190,7 +196,7 @@ public class FarmSceneTests
     [Fact]
     public void APlotIsUnlockedWithGoldWhileAffordableElseWithAVideo()
     {
-        using var game = NewPlayerWithGold(400);
+        using var game = NewPlayerWith(("Gold", 400));
         Open(game, "Fishpond");
         var manager = FishpondManager.Instance;
         var states = GameStateManager.Instance.StateMsg.SpeciesStates;
@@ -210,7 +216,7 @@ public class FarmSceneTests
     [Fact]
     public void ThePickerShowsPricesAndOnlyWhatTheGoldAffords()
     {
-        using var game = NewPlayerWithGold(150);
+        using var game = NewPlayerWith(("Gold", 150));
         Open(game, "Fruiter");
         var garden = FruiterManager.Instance.speciesList[0];
         Assert.Equal(new[] { true, true, false }, garden.SelectList.Select(item => item.CanAfford));
@@ -299,21 +305,72 @@ public class FarmSceneTests
         var rail = SkinItemView(skins.RailList.Single());
         Assert.False(skins.RailList[0].IsUnlock);
 
-        rail.OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+        Drop(rail);
         Until(game, () => slots[0].transform.childCount == 1);
         Assert.Equal(800, PlayerCharacter.Instance.Gold);
         Assert.True(skins.RailList[0].IsUnlock);
         Assert.Equal("Pond_Rail_Wood", FishpondManager.Instance.NestState.RailSkin);
-        rail.OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+        Drop(rail);
         EngineHost.RunFrames(5);
         Assert.Equal(800, PlayerCharacter.Instance.Gold);
 
         skins.DecorateCommand.Execute();
         Assert.Equal(0, slots[1].transform.childCount);
-        SkinItemView(skins.DecorateList.Single()).OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
+        Drop(SkinItemView(skins.DecorateList.Single()));
         Until(game, () => slots[1].transform.childCount == 1);
         Assert.Equal(700, PlayerCharacter.Instance.Gold);
         Assert.Equal(SkinPosition.Spot1, FishpondManager.Instance.NestState.DecorateFlag & SkinPosition.Spot1);
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void AfterThePlayTimeTheGameRestsUntilBothNamedItemsArePicked()
+    {
+        using var game = new GameHost();
+        game.StartGame();
+        var rest = BuildRest(3, 600);
+        EngineHost.RunFrames(140);
+        Assert.False(rest.EnableRest);
+        Until(game, () => rest.EnableRest, 100);
+        Assert.False(rest.EnableNightRest);
+        Assert.StartsWith("00:09:", rest.Countdown);
+
+        rest.UnlockCommand.Execute();
+        Assert.True(rest.EnableUnlockPanel);
+        var first = rest.UnlockItems.ToList();
+        rest.RefreshQuestionCommand.Execute();
+        Assert.Equal(6, rest.UnlockItems.Count);
+        Assert.Empty(rest.UnlockItems.Intersect(first));
+        Assert.Equal(2, rest.UnlockItems.Count(item => rest.UnlockHint.Contains(item.Name)));
+        rest.CloseUnlockCommand.Execute();
+        Assert.False(rest.EnableUnlockPanel);
+
+        rest.UnlockCommand.Execute();
+        var named = rest.UnlockItems.Where(item => rest.UnlockHint.Contains(item.Name)).ToList();
+        Assert.Equal(2, named.Count);
+        foreach (var item in rest.UnlockItems.Except(named).Concat(named))
+        {
+            item.ClickCommand.Execute();
+            Assert.Equal(named.Contains(item), item.Selected);
+            Assert.Equal(item != named[1], rest.EnableUnlockPanel);
+        }
+        Until(game, () => !rest.EnableRest, 100);
+        Assert.True(PlayerCharacter.Instance.PlayerMsg.LastRestStartTime < System.DateTime.Now.AddHours(-23));
+    }
+
+    [Fact]
+    public void AtNightTheGameRestsUntilTheNightEnds()
+    {
+        var day = System.TimeSpan.FromDays(1);
+        var now = System.DateTime.Now.TimeOfDay;
+        // The night runs from an hour ago to an hour from now.
+        string Clock(double hours) => System.TimeSpan.FromTicks((now + System.TimeSpan.FromHours(hours) + day).Ticks % day.Ticks).ToString(@"hh\:mm\:ss");
+        using var game = NewPlayerWith(("NightStartTime", Clock(-1)), ("NightEndTime", Clock(1)));
+        game.StartGame();
+        var rest = BuildRest(3, 600);
+        EngineHost.RunFrames(2);
+        Assert.True(rest.EnableRest);
+        Assert.True(rest.EnableNightRest);
+        Assert.InRange(System.TimeSpan.Parse(rest.Countdown), System.TimeSpan.FromMinutes(59), System.TimeSpan.FromHours(1));
     }
 }
