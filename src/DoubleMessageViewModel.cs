@@ -22,7 +22,6 @@ public class DoubleMessageViewModel : BindableMonoBehaviour
     }
 
     private GainTypeEnum gainType;
-    public GainTypeEnum GainType { get { return gainType; } private set { SetProperty(ref gainType, value); } }
 
     public ICommand DoubleCommand { get; private set; }
     public ICommand CloseCommand { get; private set; }
@@ -47,7 +46,7 @@ public class DoubleMessageViewModel : BindableMonoBehaviour
 
     public void SelectGainType(GainTypeEnum type)
     {
-        GainType = type;
+        gainType = type;
     }
 
     private void WatchAd()

@@ -1,9 +1,6 @@
-using Gravity.Farm;
-
 /// <summary>
-/// Receives the care actions dropped on a species.
+/// Marks what the care actions are dropped on.
 /// </summary>
 public interface ISpeciesActionReceive
 {
-    void NotifyAction(SpeciesAction action);
 }

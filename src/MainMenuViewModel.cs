@@ -126,7 +126,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
             MessageBoxManager.Instance.Open("DailyMissionMessagebox");
         });
 
-        BindUtility.AddSource(this, BindingName);
+        BindingManager.Instance.AddSource(this, BindingName);
 
         providerManager = ServiceProviderManager.Instance;
 
@@ -156,7 +156,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
             providerManager.OnShowGameExitComplete -= OnShowGameExitComplete;
         }
 
-        BindUtility.RemoveSource(this);
+        BindingManager.Instance.RemoveSource(this);
     }
 
     private void Update()

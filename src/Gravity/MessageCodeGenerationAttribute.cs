@@ -8,13 +8,8 @@ namespace Gravity
     [AttributeUsage(AttributeTargets.Class)]
     public class MessageCodeGenerationAttribute : Attribute
     {
-        public bool Serialize { get; private set; }
-        public bool Deserialize { get; private set; }
-
         public MessageCodeGenerationAttribute(bool serialize, bool deserialize)
         {
-            Serialize = serialize;
-            Deserialize = deserialize;
         }
     }
 }

@@ -8,11 +8,8 @@ namespace Gravity
     [AttributeUsage(AttributeTargets.Field)]
     public class MessagePropertyTypeAttribute : Attribute
     {
-        public Type PropertyType { get; private set; }
-
         public MessagePropertyTypeAttribute(Type propertyType)
         {
-            PropertyType = propertyType;
         }
     }
 }

@@ -5,7 +5,7 @@ using System;
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
     [Serializable]
-    public struct ObscuredLong : IEquatable<ObscuredLong>, IComparable<ObscuredLong>
+    public struct ObscuredLong : IEquatable<ObscuredLong>
     {
         readonly long cryptoKey;
         readonly long hiddenValue;
@@ -21,10 +21,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static implicit operator ObscuredLong(long value) { return new ObscuredLong(value); }
         public static implicit operator long(ObscuredLong value) { return value.Value; }
 
+        // The game's SetProperty compares through EqualityComparer, so equal values must compare equal.
         public bool Equals(ObscuredLong other) { return Value == other.Value; }
-        public override bool Equals(object obj) { return obj is ObscuredLong && Equals((ObscuredLong)obj); }
-        public override int GetHashCode() { return Value.GetHashCode(); }
-        public int CompareTo(ObscuredLong other) { return Value.CompareTo(other.Value); }
-        public override string ToString() { return Value.ToString(); }
     }
 }

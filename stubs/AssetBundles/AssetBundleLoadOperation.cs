@@ -1,6 +1,5 @@
 // Stands in for the AssetBundleManager plug-in's load operations (namespace AssetBundles): each is
 // an IEnumerator to run as a coroutine; the result is there once it has finished.
-using System;
 using System.Collections;
 using UnityEngine;
 
@@ -9,24 +8,14 @@ namespace AssetBundles
     public abstract class AssetBundleLoadOperation : IEnumerator
     {
         IEnumerator body;
-        bool done;
 
         protected void Run(IEnumerator work) { body = work; }
 
         public object Current { get { return body.Current; } }
 
-        public bool MoveNext()
-        {
-            if (!done && !body.MoveNext())
-            {
-                done = true;
-            }
-            return !done;
-        }
+        public bool MoveNext() { return body.MoveNext(); }
 
         public void Reset() { }
-
-        public bool IsDone() { return done; }
     }
 
     public class AssetBundleLoadManifestOperation : AssetBundleLoadOperation
@@ -42,11 +31,11 @@ namespace AssetBundles
     {
         UnityEngine.Object asset;
 
-        internal AssetBundleLoadAssetOperation(string assetBundleName, string assetName, Type type)
+        internal AssetBundleLoadAssetOperation(string assetBundleName, string assetName)
         {
             Run(AssetBundleManager.ReadText(assetBundleName + "/", assetName, text =>
             {
-                if (text == null || !type.IsAssignableFrom(typeof(TextAsset)))
+                if (text == null)
                 {
                     Debug.LogErrorFormat("There is no asset with name \"{0}\" in {1}", assetName, assetBundleName);
                     return;

@@ -38,7 +38,7 @@ namespace AssetBundles
 
         public static void SetDevelopmentAssetBundleServer()
         {
-            var urlFile = Resources.Load(DevelopmentServerResource) as TextAsset;
+            var urlFile = Resources.Load<TextAsset>(DevelopmentServerResource);
             string url = urlFile != null ? urlFile.text.Trim() : null;
             if (string.IsNullOrEmpty(url))
             {
@@ -73,7 +73,7 @@ namespace AssetBundles
                 return null;
             }
             Log(string.Format("Loading {0} from {1} bundle", assetName, assetBundleName));
-            return new AssetBundleLoadAssetOperation(assetBundleName, assetName, type);
+            return new AssetBundleLoadAssetOperation(assetBundleName, assetName);
         }
 
         internal static void SetManifest(TextAsset manifest)

@@ -12,20 +12,10 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset,
         Linear,
-        InSine,
-        OutSine,
-        InOutSine,
         InQuad,
         OutQuad,
-        InOutQuad,
-        InCubic,
-        OutCubic,
-        InOutCubic,
-        InQuart,
-        OutQuart,
-        InOutQuart
+        OutQuart
     }
 
     public abstract class Tween
@@ -40,7 +30,7 @@ namespace DG.Tweening
         internal bool sequenced;
         float position;
 
-        public bool IsActive() { return !killed && !completed; }
+        internal bool IsActive() { return !killed && !completed; }
 
         /// <summary>Moves the tween to a time measured from its start.</summary>
         internal void Goto(float time)
@@ -97,24 +87,11 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return t;
-                case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-                case Ease.InOutSine: return -((float)Math.Cos(Math.PI * t) - 1f) / 2f;
-                case Ease.InQuad: return In(t, 2);
-                case Ease.InOutQuad: return InOut(t, 2);
-                case Ease.InCubic: return In(t, 3);
-                case Ease.OutCubic: return Out(t, 3);
-                case Ease.InOutCubic: return InOut(t, 3);
-                case Ease.InQuart: return In(t, 4);
-                case Ease.OutQuart: return Out(t, 4);
-                case Ease.InOutQuart: return InOut(t, 4);
-                default: return Out(t, 2);
+                case Ease.InQuad: return t * t;
+                case Ease.OutQuart: return 1f - (float)Math.Pow(1f - t, 4);
+                default: return 1f - (1f - t) * (1f - t);
             }
         }
-
-        static float In(float t, int power) { return (float)Math.Pow(t, power); }
-        static float Out(float t, int power) { return 1f - (float)Math.Pow(1f - t, power); }
-        static float InOut(float t, int power) { return t < 0.5f ? In(t * 2f, power) / 2f : 1f - In((1f - t) * 2f, power) / 2f; }
     }
 
     public class Tweener : Tween
@@ -208,7 +185,6 @@ namespace DG.Tweening
         void Update()
         {
             float deltaTime = UnityEngine.Time.deltaTime;
-            tweens.RemoveAll(t => t.sequenced || !t.IsActive());
             foreach (var t in tweens.ToArray())
             {
                 if (!t.sequenced)

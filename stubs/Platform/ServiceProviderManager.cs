@@ -25,8 +25,6 @@ namespace Gravity.Platform
             }
         }
 
-        bool initialized;
-
         public static ServiceProviderManager Instance { get { return Nested.instance; } }
 
         public ProductCollection Products { get; private set; }
@@ -42,21 +40,18 @@ namespace Gravity.Platform
             Products = new ProductCollection();
         }
 
+        /// <summary>No store connection to open: there is no payment service.</summary>
         public void Init()
         {
-            initialized = true;
         }
 
         public void Purchase(PurchaseArgs args)
         {
-            string error = !initialized ? "Store not initialized"
-                : !Products.prices.ContainsKey(args.productID) ? "Unknown product " + args.productID
-                : "Payment service unavailable";
             PlatformCallbacks.Post(() =>
             {
                 if (PurchaseFailed != null)
                 {
-                    PurchaseFailed(args, error);
+                    PurchaseFailed(args, "Payment service unavailable");
                 }
             });
         }

@@ -12,7 +12,6 @@ namespace Spine
         internal float trackTime;
         internal bool completed;
 
-        public int TrackIndex { get; internal set; }
         public string AnimationName { get; internal set; }
         public bool Loop { get; internal set; }
         public float Delay { get; internal set; }
@@ -52,7 +51,7 @@ namespace Spine
         {
             var track = Track(trackIndex);
             track.Clear();
-            var entry = new TrackEntry { TrackIndex = trackIndex, AnimationName = animationName, Loop = loop };
+            var entry = new TrackEntry { AnimationName = animationName, Loop = loop };
             track.Add(entry);
             return entry;
         }
@@ -61,7 +60,7 @@ namespace Spine
         public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
         {
             var track = Track(trackIndex);
-            var entry = new TrackEntry { TrackIndex = trackIndex, AnimationName = animationName, Loop = loop, Delay = delay };
+            var entry = new TrackEntry { AnimationName = animationName, Loop = loop, Delay = delay };
             if (track.Count == 0)
             {
                 entry.trackTime = -System.Math.Max(0f, delay);

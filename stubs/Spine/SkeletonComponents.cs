@@ -12,7 +12,7 @@ namespace Spine.Unity
 
         public AnimationState AnimationState { get { return state; } }
 
-        public virtual void Update()
+        void Update()
         {
             state.Update(Time.deltaTime);
         }

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Resources, TextAsset, Sprite, Texture2D, ScriptableObject and WWW.
+// Stands in for UnityEngine.Resources, TextAsset, Sprite, ScriptableObject and WWW.
 // Resources.Load reads a TextAsset from the resources folder (FARM_RESOURCES, default
 // <repo>/src/Assets/Resources); a GameObject or Sprite is a blank placeholder. WWW reads file://
 // URLs at once and fetches http(s):// URLs in the background.
@@ -14,23 +14,11 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        readonly byte[] data;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text ?? ""); }
-        internal TextAsset(byte[] bytes, string name) { data = bytes; this.name = name; }
-        public byte[] bytes => data;
-        public string text => WWW.Decode(data);
-        public override string ToString() => text;
+        public TextAsset(string text) { this.text = text ?? ""; }
+        public string text { get; }
     }
 
     public class Sprite : Object { }
-
-    public class Texture2D : Object
-    {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public int width { get; }
-        public int height { get; }
-    }
 
     public class ScriptableObject : Object
     {
@@ -41,12 +29,10 @@ namespace UnityEngine
     {
         static readonly Dictionary<(Type, string), Object> cache = new Dictionary<(Type, string), Object>();
 
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
-
-        public static Object Load(string path, Type type)
+        public static T Load<T>(string path) where T : Object
         {
-            if (cache.TryGetValue((type, path), out var hit) && hit) return hit;
+            var type = typeof(T);
+            if (cache.TryGetValue((type, path), out var hit) && hit) return (T)hit;
             var name = Path.GetFileName(path);
             Object asset = null;
             if (type.IsAssignableFrom(typeof(TextAsset)))
@@ -54,18 +40,18 @@ namespace UnityEngine
                 var full = Path.Combine(Settings.Folder("FARM_RESOURCES", "src", "Assets", "Resources"), path);
                 var dir = Path.GetDirectoryName(full);
                 var file = Directory.Exists(dir) ? Directory.GetFiles(dir, Path.GetFileName(full) + ".*").OrderBy(f => f).FirstOrDefault() : null;
-                if (file != null) asset = new TextAsset(File.ReadAllBytes(file), name);
+                if (file != null) asset = new TextAsset(File.ReadAllText(file)) { name = name };
             }
             if (asset == null && type == typeof(GameObject)) asset = GameObject.CreateAsset(name);
             else if (asset == null && type == typeof(Sprite)) asset = new Sprite { name = name };
             if (asset != null) cache[(type, path)] = asset;
-            return asset;
+            return (T)asset;
         }
 
         internal static void Unload() => cache.Clear();
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
         readonly Task<(byte[], string)> fetch;
@@ -74,7 +60,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             Uri uri;
             if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) { failure = "Invalid URL: " + url; return; }
             if (uri.IsFile)
@@ -97,13 +82,9 @@ namespace UnityEngine
             catch (Exception e) { return (null, e.Message); }
         }
 
-        public string url { get; }
-        public bool isDone => fetch == null || fetch.IsCompleted;
-        public override bool keepWaiting => !isDone;
+        public override bool keepWaiting => fetch != null && !fetch.IsCompleted;
         public string error { get { Finish(); return failure; } }
-        public byte[] bytes { get { Finish(); return data ?? new byte[0]; } }
-        public string text => Decode(bytes);
-        public void Dispose() { }
+        public string text { get { Finish(); return data == null ? "" : Decode(data); } }
 
         void Finish()
         {
@@ -111,7 +92,7 @@ namespace UnityEngine
             (data, failure) = fetch.Result;
         }
 
-        internal static string Decode(byte[] b) =>
+        static string Decode(byte[] b) =>
             b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? Encoding.UTF8.GetString(b, 3, b.Length - 3) : Encoding.UTF8.GetString(b);
     }
 }

@@ -1,6 +1,6 @@
 // Stands in for UnityEngine's built-in components the game uses: Camera (screen/world maths),
-// Animator and Animation (record triggers, parameters and play state), ParticleSystem (play state),
-// Rigidbody and Collider2D (hold values; the host calls OnTrigger*2D as physics would).
+// Animator (records triggers and parameters), ParticleSystem (play state), Rigidbody (holds values),
+// Animation and Collider2D (hold their place; the host calls OnTrigger*2D as physics would).
 using System;
 using System.Collections.Generic;
 
@@ -8,26 +8,22 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
-        public float orthographicSize = 5f, fieldOfView = 60f;
+        public float orthographicSize = 5f;
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
         public float aspect => (float)pixelWidth / pixelHeight;
 
-        // The camera looks along +z without rotation: half the view height is orthographicSize, or
-        // grows with the distance for a perspective camera.
-        float HalfHeight(float depth) => orthographic ? orthographicSize : depth * Mathf.Sin(fieldOfView * Mathf.Deg2Rad / 2) / Mathf.Cos(fieldOfView * Mathf.Deg2Rad / 2);
-
+        // An orthographic camera looking along +z without rotation: half the view height is orthographicSize.
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
             var d = p - transform.position;
-            float h = HalfHeight(d.z);
+            float h = orthographicSize;
             return new Vector3((d.x / (h * aspect) + 1) / 2 * pixelWidth, (d.y / h + 1) / 2 * pixelHeight, d.z);
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 s)
         {
-            float h = HalfHeight(s.z);
+            float h = orthographicSize;
             return transform.position + new Vector3((s.x / pixelWidth * 2 - 1) * h * aspect, (s.y / pixelHeight * 2 - 1) * h, s.z);
         }
     }
@@ -62,9 +58,7 @@ namespace UnityEngine
         float stateTime;
 
         public void SetTrigger(string name) { triggers.Add(name); pending.Add(name); }
-        public void ResetTrigger(string name) => pending.Remove(name);
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { state = state ?? runtimeAnimatorController?.defaultState };
 
         void Update()
@@ -86,10 +80,6 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        public string playing;
-        public bool isPlaying => playing != null;
-        public bool Play(string name) { playing = name; return true; }
-        public void Stop() => playing = null;
     }
 
     public class ParticleSystem : Component
@@ -111,6 +101,5 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger;
     }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
     }
 
     // A running routine with its stack of nested enumerators and what it waits for.

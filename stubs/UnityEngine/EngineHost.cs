@@ -14,7 +14,7 @@ namespace UnityEngine
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Transform> roots = new List<Transform>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(Object obj, double due)> destroys = new List<(Object, double)>();
+        static readonly List<Object> destroys = new List<Object>();
         internal static int suspend;
         static bool inFrame, quitDone;
         static float fixedAccumulator;
@@ -108,8 +108,9 @@ namespace UnityEngine
                 ResumeCoroutines(true);
                 keysLastFrame.Clear();
                 keysLastFrame.UnionWith(keys);
-                foreach (var d in destroys.ToArray())
-                    if (d.due <= Time.exactTime + 1e-6) { destroys.Remove(d); DestroyNow(d.obj); }
+                var due = destroys.ToArray();
+                destroys.Clear();
+                foreach (var d in due) DestroyNow(d);
             }
             finally { inFrame = false; }
             if (QuitRequested) FinishQuit();
@@ -135,12 +136,11 @@ namespace UnityEngine
 
         internal static void Register(GameObject go)
         {
-            go.sceneHandle = SceneManager.activeHandle;
             objects.Add(go);
             roots.Add(go.transform);
         }
 
-        internal static void ScheduleDestroy(Object obj, float delay) => destroys.Add((obj, delay > 0 ? Time.exactTime + delay : double.MinValue));
+        internal static void ScheduleDestroy(Object obj) => destroys.Add(obj);
 
         internal static void DestroyNow(Object obj)
         {

@@ -2,11 +2,10 @@
 // presses come from EngineHost; what OnGUI draws is recorded in EngineHost.GuiText.
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Menu = 319 }
+    public enum KeyCode { Escape = 27 }
 
     public static class Input
     {
-        public static bool GetKey(KeyCode key) => EngineHost.keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => EngineHost.keys.Contains(key) && !EngineHost.keysLastFrame.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !EngineHost.keys.Contains(key) && EngineHost.keysLastFrame.Contains(key);
     }

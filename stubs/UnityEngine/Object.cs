@@ -1,5 +1,5 @@
-// Stands in for UnityEngine.Object: instance ids, Unity's "a destroyed object equals null",
-// Destroy/DestroyImmediate, Instantiate (copies a hierarchy the way Unity's serializer would),
+// Stands in for UnityEngine.Object: Unity's "a destroyed object equals null",
+// Destroy, Instantiate (copies a hierarchy the way Unity's serializer would),
 // FindObjectOfType(s) and DontDestroyOnLoad.
 using System;
 using System.Collections;
@@ -12,16 +12,12 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int nextId;
-        internal int instanceId = ++nextId;
         internal bool destroyed;
         string objectName = "";
 
         public virtual string name { get => objectName; set => objectName = value; }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => instanceId;
 
-        public override int GetHashCode() => instanceId;
+        public override int GetHashCode() => base.GetHashCode();
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public static bool operator ==(Object a, Object b)
@@ -32,9 +28,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 
-        public static void Destroy(Object obj) => Destroy(obj, 0f);
-        public static void Destroy(Object obj, float t) { if (obj) EngineHost.ScheduleDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { if (obj) EngineHost.DestroyNow(obj); }
+        public static void Destroy(Object obj) { if (obj) EngineHost.ScheduleDestroy(obj); }
 
         public static void DontDestroyOnLoad(Object target)
         {
@@ -45,7 +39,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
         public static Object FindObjectOfType(Type type) => Find(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T)).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfType(Type type) => Find(type).ToArray();
         static IEnumerable<Object> Find(Type type)
         {
             foreach (var go in EngineHost.objects.ToArray())
@@ -57,27 +50,14 @@ namespace UnityEngine
             }
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, true, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-            => (T)Clone(original, parent, worldPositionStays, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-            => (T)Clone(original, null, true, (position, rotation));
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-            => (T)Clone(original, parent, true, (position, rotation));
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
 
-        static Object Clone(Object original, Transform parent, bool worldStays, (Vector3, Quaternion)? place)
+        static Object Clone(Object original, Transform parent)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<Object, Object>();
-            var source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source is null)
-            {
-                var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, map);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            var source = original as GameObject ?? ((Component)original).gameObject;
             GameObject root;
             EngineHost.suspend++;
             try
@@ -86,8 +66,7 @@ namespace UnityEngine
                 root.name = source.name + "(Clone)";
                 foreach (var pair in map.ToArray())
                     if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, map);
-                root.transform.SetParent(parent, worldStays);
-                if (place != null) { root.transform.position = place.Value.Item1; root.transform.rotation = place.Value.Item2; }
+                root.transform.SetParent(parent, false);
             }
             finally { EngineHost.suspend--; }
             root.Refresh();
@@ -96,7 +75,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, hideFlags = src.hideFlags };
+            var go = new GameObject(src.name) { tag = src.tag, layer = src.layer };
             go.SetActive(src.activeSelf);
             map[src] = go;
             if (src.transform is RectTransform) go.AddComponent<RectTransform>();
@@ -160,7 +139,4 @@ namespace UnityEngine
             return copy;
         }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

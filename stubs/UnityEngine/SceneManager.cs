@@ -3,50 +3,30 @@
 // root objects not kept by DontDestroyOnLoad and runs the builder.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        readonly int handle;
-        internal Scene(int handle) { this.handle = handle; }
-        public string name => SceneManager.Name(handle);
-        public int buildIndex => SceneManager.names.IndexOf(name);
-        public bool isLoaded => handle == SceneManager.activeHandle;
-        public bool IsValid() => handle > 0;
-        public GameObject[] GetRootGameObjects()
-        {
-            var h = handle;
-            return EngineHost.roots.Select(t => t.gameObject).Where(g => g.sceneHandle == h && !g.keptOnLoad).ToArray();
-        }
+        internal Scene(string name) { this.name = name; }
+        public string name { get; }
     }
 
     public static class SceneManager
     {
-        internal static readonly List<string> names = new List<string>();
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
-        static readonly Dictionary<int, string> loaded = new Dictionary<int, string> { [1] = "" };
         static readonly List<(string name, AsyncOperation op)> pending = new List<(string, AsyncOperation)>();
-        internal static int activeHandle = 1;
-        static int lastHandle = 1;
+        static string activeName = "";
 
-        internal static void Register(string name, Action builder)
-        {
-            if (!names.Contains(name)) names.Add(name);
-            builders[name] = builder;
-        }
-
-        internal static string Name(int handle) => loaded.TryGetValue(handle, out var n) ? n : null;
+        internal static void Register(string name, Action builder) => builders[name] = builder;
 
         internal static void Reset()
         {
-            names.Clear(); builders.Clear(); pending.Clear(); loaded.Clear();
-            loaded[1] = "";
-            activeHandle = lastHandle = 1;
+            builders.Clear(); pending.Clear();
+            activeName = "";
         }
 
-        public static Scene GetActiveScene() => new Scene(activeHandle);
+        public static Scene GetActiveScene() => new Scene(activeName);
 
         public static void LoadScene(string sceneName) => Queue(sceneName, true);
 
@@ -75,9 +55,7 @@ namespace UnityEngine.SceneManagement
             pending.RemoveAt(0);
             foreach (var t in EngineHost.roots.ToArray())
                 if (!t.gameObject.keptOnLoad) EngineHost.DestroyNow(t.gameObject);
-            loaded.Remove(activeHandle);
-            activeHandle = ++lastHandle;
-            loaded[activeHandle] = name;
+            activeName = name;
             try { builders[name](); }
             catch (Exception e) { EngineHost.Report(e); }
             op.progress = 1f;

@@ -12,8 +12,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime => frameDelta;
         internal static double exactTime, exactUnscaledTime;
         public static float time => (float)exactTime;
-        public static float unscaledTime => (float)exactUnscaledTime;
-        public static float realtimeSinceStartup => unscaledTime;
+        public static float realtimeSinceStartup => (float)exactUnscaledTime;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float step)

@@ -1,12 +1,11 @@
 // Stands in for UnityEngine.Transform and RectTransform: the parent/children tree
 // with sibling order, local position/rotation/scale and world values composed through the parents.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentValue;
         internal readonly List<Transform> children = new List<Transform>();
@@ -16,7 +15,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => localPositionValue; set => localPositionValue = value; }
         public Quaternion localRotation { get => localRotationValue; set => localRotationValue = value; }
         public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -45,14 +43,11 @@ namespace UnityEngine
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void Translate(Vector3 v) => localPosition += localRotation * v;
 
         public Transform parent { get => parentValue; set => SetParent(value); }
         public Transform root { get { var t = this; while (!(t.parent is null)) t = t.parent; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
         public bool IsChildOf(Transform other) { for (var t = this; !(t is null); t = t.parent) if (t == other) return true; return false; }
 
         public Transform Find(string path)
@@ -105,7 +100,7 @@ namespace UnityEngine
             localRotationValue = from.localRotationValue;
             localScaleValue = from.localScaleValue;
             if (this is RectTransform r && from is RectTransform f)
-            { r.anchorMin = f.anchorMin; r.anchorMax = f.anchorMax; r.pivot = f.pivot; r.sizeDelta = f.sizeDelta; }
+            { r.anchorMin = f.anchorMin; r.anchorMax = f.anchorMax; r.sizeDelta = f.sizeDelta; }
         }
 
         // AddComponent<RectTransform>() on a plain Transform replaces it in place.
@@ -125,7 +120,7 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100, 100);
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100, 100);
 
         // Taken as the local position's x and y (anchors at the parent's pivot).
         public Vector2 anchoredPosition
@@ -133,6 +128,5 @@ namespace UnityEngine
             get => localPosition;
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
     }
 }

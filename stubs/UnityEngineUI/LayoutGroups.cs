@@ -2,20 +2,7 @@
 // enables or disables; nothing is arranged here.
 namespace UnityEngine.UI
 {
-    public abstract class LayoutGroup : EventSystems.UIBehaviour
-    {
-    }
-
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        public float spacing;
-    }
-
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    public abstract class HorizontalOrVerticalLayoutGroup : EventSystems.UIBehaviour
     {
     }
 }

@@ -14,10 +14,9 @@ namespace UnityEngine.Events
         readonly List<Delegate> listeners = new List<Delegate>();
 
         protected void Add(Delegate call) { if (call != null) listeners.Add(call); }
-        protected void Remove(Delegate call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
 
-        // A listener added or removed while the event runs takes effect from the next Invoke.
+        // A listener added while the event runs takes effect from the next Invoke.
         protected void Raise(Action<Delegate> call)
         {
             foreach (var listener in listeners.ToArray())
@@ -31,7 +30,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { Raise(d => ((UnityAction)d)()); }
     }
 
@@ -39,7 +37,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { Raise(d => ((UnityAction<T0>)d)(arg0)); }
     }
 
@@ -47,7 +44,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
         public void Invoke(T0 arg0, T1 arg1) { Raise(d => ((UnityAction<T0, T1>)d)(arg0, arg1)); }
     }
 }

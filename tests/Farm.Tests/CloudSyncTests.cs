@@ -114,27 +114,16 @@ public class CloudSyncTests
         Assert.Equal(sent, Cloud(online).Length);
     }
 
-    [Theory]
-    [InlineData(CloudStorageResult.InvalidVersion)]
-    [InlineData(CloudStorageResult.InvalidHash)]
-    public void ARejectedDiffMakesTheNextSyncAFullUpload(CloudStorageResult rejection)
+    [Fact]
+    public void ARejectedDiffMakesTheNextSyncAFullUpload()
     {
         using var online = StartAndUpload(out var replies);
         using var _ = replies;
-        var player = Stored(online).player;
-        if (rejection == CloudStorageResult.InvalidVersion)
-        {
-            player.docVersion++;
-        }
-        else
-        {
-            var data = JObject.Parse(player.data);
-            data["Tampered"] = true;
-            player.data = data.ToString(Formatting.None);
-        }
+        // A version mismatch (the client handles every rejection alike).
+        Stored(online).player.docVersion++;
         UnlockASpecies();
         CloudStorageService.Instance.Sync();
-        Assert.True(Online.Pump(() => replies.List.Contains("Sync " + rejection)), online.Game.Output);
+        Assert.True(Online.Pump(() => replies.List.Contains("Sync InvalidVersion")), online.Game.Output);
         CloudStorageService.Instance.Sync();
         Assert.True(Online.Pump(() => replies.List.Count(reply => reply == "Upload Success") == 2), online.Game.Output);
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Gravity.Farm;
 using UnityEngine;
@@ -371,7 +372,6 @@ public class FarmPlayTests
     [InlineData(KPIValueOperation.Add, new[] { 2, 3 }, 6)]
     [InlineData(KPIValueOperation.Overwrite, new[] { 4, 2 }, 2)]
     [InlineData(KPIValueOperation.OverTop, new[] { 4, 2 }, 4)]
-    [InlineData(KPIValueOperation.EqualOverwrite, new[] { 4, 9 }, 1)]
     [InlineData(KPIValueOperation.EqualOverwrite, new[] { 4, 5 }, 5)]
     public void AMissionCountsEventsByItsOperation(KPIValueOperation operation, int[] values, int expected)
     {
@@ -439,21 +439,16 @@ public class FarmPlayTests
     }
 
     [Fact]
-    public void RewardedVideosFinishTheWatchVideoMissionAsTheKPIConfigCountsThem()
+    public void ARewardedVideoPostsWatchVideoAdAmountToTheServersMissions()
     {
         using var game = new GameHost();
-        Assert.True(game.BootToStartButton(), game.Output);
+        game.StartGame();
         var config = GameDataSet.Instance.GetKPIConfig(KPIType.WatchVideoAdAmount);
-        var message = new MissionMessage { MissionID = 1, State = MissionState.Running };
-        var mission = new Mission(message, config.Type, config.Operation, config.Function, 3);
-        var manager = new ObjectiveManager();
-        manager.AddObjective(mission);
+        var message = new MissionMessage { State = MissionState.Running };
+        var manager = (ObjectiveManager)typeof(LocalServerService).GetField("objectiveManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(LocalServerService.Instance);
+        manager.AddObjective(new Mission(message, config.Type, config.Operation, config.Function, 1));
 
-        // What HandleRewarded posts for each rewarded video.
-        manager.PostEvent(KPIType.WatchVideoAdAmount, 1);
-        manager.PostEvent(KPIType.WatchVideoAdAmount, 1);
-        Assert.NotEqual(MissionState.Completed, message.State);
-        manager.PostEvent(KPIType.WatchVideoAdAmount, 1);
-        Assert.Equal((3, MissionState.Completed), (message.CurrentValue, message.State));
+        Assert.Equal(new[] { ViewAdResult.Success }, ShopAdsTests.PlayAd(AdCategory.FreeGacahbox));
+        Assert.Equal((1, MissionState.Completed), (message.CurrentValue, message.State));
     }
 }

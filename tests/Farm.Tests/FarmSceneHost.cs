@@ -227,9 +227,8 @@ public static class FarmSceneHost
             var go = Node("Garden" + i, root.transform, typeof(RectTransform), typeof(DataContext), typeof(Collider2D));
             var garden = go.AddComponent<Garden>();
             garden.treeAnimationName = Names("Tree", 10);
-            garden.treeTransform = Node("Tree", go.transform, typeof(RectTransform)).transform as RectTransform;
             garden.fruitTransform = Node("Fruit", go.transform, typeof(RectTransform)).transform as RectTransform;
-            garden.treeGraphic = Enumerable.Range(0, 3).Select(t => Add<SkeletonGraphic>("TreeGraphic" + t, garden.treeTransform)).ToArray();
+            garden.treeGraphic = Enumerable.Range(0, 3).Select(t => Add<SkeletonGraphic>("TreeGraphic" + t, go.transform)).ToArray();
             garden.caterpillars = Enumerable.Range(0, 2).Select(c =>
             {
                 var holder = Node("CaterpillarSlot" + c, go.transform, typeof(RectTransform)).transform;
@@ -278,7 +277,6 @@ public static class FarmSceneHost
         var clampRoot = Node("ClampRoot", root.transform, typeof(RectTransform), typeof(TutorialItemBinder));
         clampRoot.GetComponent<TutorialItemBinder>().enabled = false;
         var clamp = Node("Clamp", clampRoot.transform, typeof(RectTransform), typeof(Drag), typeof(Collider2D)).AddComponent<ClampControl>();
-        clamp.ClampAnimators = new Animator[0];
         clamp.skeletonGraphics = new[] { Add<SkeletonGraphic>("ClampGraphic", clamp.transform) };
         clamp.targetObjP = Node("Hold", clamp.transform, typeof(RectTransform)).transform as RectTransform;
         clamp.animationName = Names("Clamp", 4);
@@ -287,7 +285,6 @@ public static class FarmSceneHost
         clamp.bottleTransform = bottle.transform;
         manager.ClampControl = clamp;
         manager.ClampTransform = clamp.transform as RectTransform;
-        manager.ClampDrag = clamp.GetComponent<Drag>();
         manager.BottleTransform = bottle.transform as RectTransform;
 
         var killRoot = Node("KillRoot", root.transform, typeof(RectTransform), typeof(TutorialItemBinder));
@@ -296,7 +293,6 @@ public static class FarmSceneHost
         kill.particleSystem = kill.GetComponent<ParticleSystem>();
         manager.KillSpiderControl = kill;
         manager.KillTransform = kill.transform as RectTransform;
-        manager.KillDrag = kill.GetComponent<Drag>();
         manager.clampPos = Positions("Clamp", root.transform);
         manager.killSpiderPos = Positions("Kill", root.transform);
         manager.bottleSpiderPos = Positions("Bottle", root.transform);
@@ -307,7 +303,6 @@ public static class FarmSceneHost
         basket.endTransform = Node("BasketEnd", root.transform, typeof(RectTransform)).transform as RectTransform;
         basket.effTransform = Node("Effect", basket.transform).transform;
         basket.MaskBg = Node("Mask", root.transform);
-        basket.fruitTarget = Node("FruitTarget", basket.transform);
         basket.fruitImg = Node("FruitImage", basket.transform);
         basket.rayblock = Node("RayBlock", root.transform);
         manager.basketMove = basket;

@@ -26,22 +26,11 @@ sealed class Online : IDisposable
     {
         if (port == null)
         {
-            Server = Start(0, version);
+            Server = new GameServer(0) { Version = version };
+            Server.Start();
         }
-        Game = new GameHost(Cdn(port ?? Server.Port));
+        Game = new GameHost(Cdn("{\"enableGameServer\": true, \"gameServer\": \"127.0.0.1\", \"gameServerPort\": " + (port ?? Server.Port) + "}"));
         EngineHost.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
-    }
-
-    public static GameServer Start(int port, int version = 1)
-    {
-        var server = new GameServer(port) { Version = version };
-        server.Start();
-        return server;
-    }
-
-    public static string Cdn(int port)
-    {
-        return Cdn("{\"enableGameServer\": true, \"gameServer\": \"127.0.0.1\", \"gameServerPort\": " + port + "}");
     }
 
     public static string Cdn(string config)
@@ -175,7 +164,6 @@ public class OnlineTests
             EngineHost.SetInternetReachability(NetworkReachability.NotReachable);
         }
         online.Game.Boot();
-        var login = UnityEngine.Object.FindObjectOfType<GameLogin>();
         Assert.True(online.WaitForStartButton(), online.Game.Output);
 
         Assert.True(ConnectionController.Instance.DisableNetwork);

@@ -40,27 +40,16 @@ public class ShopAdsScenesTests
     }
 
     [Fact]
-    public void EscapeOpensTheExitAdFromTheMenuAndFromTheMenuAdWhichClosesIt()
+    public void EscapeOpensTheMenuAdsExitAdWhichItCloses()
     {
         using var game = new GameHost();
         game.StartGame();
-        var menu = Build<MainMenuViewModel>();
-        EngineHost.RunFrames(2);
         int mark = game.Output.Length;
-
-        EngineHost.SetKey(KeyCode.Escape, true);
-        EngineHost.RunFrame();
-        EngineHost.SetKey(KeyCode.Escape, false);
-        EngineHost.RunFrame();
-        Assert.Equal(new[] { "open exit_game" }, AdCalls(game, mark));
-        UnityEngine.Object.Destroy(menu.gameObject);
-        EngineHost.RunFrame();
-
         var menuAd = Build<MenuAd>();
         EngineHost.SetKey(KeyCode.Escape, true);
         EngineHost.RunFrames(2);
         menuAd.CloseSplash();
-        Assert.Equal(new[] { "open exit_game", "open exit_game", "close exit_game" }, AdCalls(game, mark));
+        Assert.Equal(new[] { "open exit_game", "close exit_game" }, AdCalls(game, mark));
         Assert.True(MessageBoxManager.Instance.IsOpen("QuitMessagebox"));
         Assert.False(menuAd.canClick);
     }

@@ -2,6 +2,7 @@ using Gravity.DataBinding;
 using Gravity.Farm;
 using UnityEngine;
 using Xunit;
+using static UiBehaviourTests;
 
 public class TutorialTests
 {
@@ -38,8 +39,6 @@ public class TutorialTests
         EngineHost.RunFrames(3);
         return binder;
     }
-
-    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, actual.ToString());
 
     static bool Lifted(TutorialItemBinder element) => element.transform.parent == Guide.renderRoot;
 
@@ -269,13 +268,9 @@ public class TutorialTests
         var lobster = new SpeciesSelectItemModel(GameDataSet.Instance.GetSpeciesItemData(SpeciesType.Lobster));
         Assert.Equal(freeLobster ? "0" : "100", lobster.Price);
 
-        var result = FarmResult.Fail;
-        System.Action<FarmResult, int, SpeciesType> reply = (r, id, type) => result = r;
-        ClientService.Instance.ReplyChooseSpeciesTypeEvent += reply;
         ClientService.Instance.ServerService.ChooseSpeciesType(1, SpeciesType.Lobster);
         EngineHost.RunFrames(2);
-        ClientService.Instance.ReplyChooseSpeciesTypeEvent -= reply;
-        Assert.Equal(FarmResult.Success, result);
+        Assert.Equal(SpeciesType.Lobster, GameStateManager.Instance.StateMsg.SpeciesStates[1].SpeciesType);
         Assert.Equal(freeLobster ? 1000 : 900, (long)PlayerCharacter.Instance.Gold);
     }
 

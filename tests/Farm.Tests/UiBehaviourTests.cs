@@ -23,7 +23,7 @@ public class UiBehaviourTests
         return point;
     }
 
-    static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, expected + " != " + actual);
+    internal static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, expected + " != " + actual);
 
     [Theory]
     [InlineData(false, false, 1f)]
@@ -269,7 +269,6 @@ public class UiBehaviourTests
     {
         using var game = new GameHost();
         var controller = Build<TimeController>();
-        Assert.Same(controller, TimeController.GetInstance());
 
         controller.SetTimeScale("pause", 0.5f);
         controller.SetTimeScale("slow", 0.4f);

@@ -1,5 +1,3 @@
-using System;
-
 namespace Gravity.Farm
 {
     /// <summary>
@@ -12,23 +10,7 @@ namespace Gravity.Farm
         void Logout();
         void Reconnect(ReconnectArgs args);
         void GetServerVersion();
-        void SetUsername(String username);
-        void SetUserIcon(String icon);
-        void SetPlayerLevel(int level);
-        void SetDeviceToken(string deviceToken);
         void SetPlatformInfo(PlatformInfo info);
-        void GetAccountData();
-        void GetGameStateData();
-        void GetMailboxData();
-        void GetSocialData();
-        void ReadMail(int mailID);
-        void ClaimMailReward(int mailID);
-        void StartLadderTournament();
-        void GetLadderRank();
-        void GetNoticeboard();
-        void RedeemGift(string code);
-        void SendServiceMail(ServiceMailMessage mail);
-        void GetPopup();
         void DownloadCloudDocument();
         void UploadCloudDocument(CloudDocumentPackage package);
         void SyncCloudDocument(CloudPatchPackage args);

@@ -53,6 +53,17 @@ namespace Gravity.Farm
         }
 
         /// <summary>
+        /// The server document's fields and entries changed since the previous call, as the
+        /// client's message reads them.
+        /// </summary>
+        public static NetBuffer GetMessageBuffer(this IMessage message)
+        {
+            var buffer = new NetBuffer();
+            message.Serialize(buffer);
+            return buffer;
+        }
+
+        /// <summary>
         /// Writes the entries of live that differ from shadow, the copy of what was last written,
         /// and brings shadow up to date. A removed key is written as 0 and the key; a new or
         /// replaced value as 1, the key and all its fields; a value with changed fields as 1, the

@@ -1,5 +1,3 @@
-using Lidgren.Network;
-
 namespace Gravity.Farm
 {
     /// <summary>
@@ -18,16 +16,6 @@ namespace Gravity.Farm
                 return null;
             }
             return skinState;
-        }
-
-        /// <summary>
-        /// The entries changed since the previous call, as the client's InventoryMessage reads them.
-        /// </summary>
-        public NetBuffer GetMessageBuffer()
-        {
-            var buffer = new NetBuffer();
-            Serialize(buffer);
-            return buffer;
         }
     }
 }

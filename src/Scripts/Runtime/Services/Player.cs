@@ -1,5 +1,4 @@
 using System;
-using Lidgren.Network;
 
 namespace Gravity.Farm
 {
@@ -8,21 +7,6 @@ namespace Gravity.Farm
     /// </summary>
     public class Player : PlayerMessage
     {
-        private DateTime lastLogin;
-        public DateTime LastLogin
-        {
-            get { return lastLogin; }
-            set { lastLogin = value; }
-        }
-
-        /// <summary>
-        /// The fields changed since the previous call, as the client's PlayerMessage reads them.
-        /// </summary>
-        public NetBuffer GetMessageBuffer()
-        {
-            var buffer = new NetBuffer();
-            Serialize(buffer);
-            return buffer;
-        }
+        public DateTime LastLogin { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Lidgren.Network;
 
 namespace Gravity.Farm
 {
@@ -10,19 +9,9 @@ namespace Gravity.Farm
     /// </summary>
     public class State : StateMessageEx
     {
-        private int tutorialState;
-        public int TutorialState
-        {
-            get { return tutorialState; }
-            set { tutorialState = value; }
-        }
+        public int TutorialState { get; set; }
 
-        private uint tutorialFlag;
-        public uint TutorialFlag
-        {
-            get { return tutorialFlag; }
-            set { tutorialFlag = value; }
-        }
+        public uint TutorialFlag { get; set; }
 
         /// <summary>
         /// The state of the farm of that type, or null when there is none.
@@ -38,16 +27,6 @@ namespace Gravity.Farm
         public List<SpeciesState> GetSpeciesStates(FarmSystemType farmType)
         {
             return SpeciesStates.Values.Where(x => x.Farm == farmType).OrderBy(x => x.Id).ToList();
-        }
-
-        /// <summary>
-        /// The entries changed since the previous call, as the client's StateMessage reads them.
-        /// </summary>
-        public NetBuffer GetMessageBuffer()
-        {
-            var buffer = new NetBuffer();
-            Serialize(buffer);
-            return buffer;
         }
     }
 }

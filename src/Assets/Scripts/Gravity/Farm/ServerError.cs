@@ -5,6 +5,5 @@ namespace Gravity.Farm
     /// </summary>
     public enum ServerError
     {
-        None = 0,
     }
 }

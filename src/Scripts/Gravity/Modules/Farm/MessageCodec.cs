@@ -8,11 +8,8 @@ namespace Gravity.Farm
     /// </summary>
     public class MessageCodec
     {
-        private NetClient client;
-
         public MessageCodec(NetClient client)
         {
-            this.client = client;
         }
 
         public void EncodeMessage(NetOutgoingMessage msg)
