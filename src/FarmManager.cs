@@ -250,11 +250,11 @@ public class FarmManager : BindableMonoBehaviour
     }
 
     /// <summary>
-    /// 返回Menu主界面
+    /// 返回MainMenu主界面
     /// </summary>
     private void Back()
     {
-        SceneManager.LoadSceneAsync("Menu");
+        SceneManager.LoadSceneAsync("MainMenu");
     }
 
     /// <summary>

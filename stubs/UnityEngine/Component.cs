@@ -36,13 +36,16 @@ namespace UnityEngine
             (this as MonoBehaviour)?.StopAllCoroutines();
         }
 
-        // Called by EngineHost when the component or its object is destroyed.
-        internal void Dispose()
+        bool destroySent;
+
+        // Called by EngineHost when the component or its object is destroyed; an object being
+        // destroyed marks its components destroyed only after every OnDestroy has run.
+        internal void Dispose(bool mark = true)
         {
             if (destroyed) return;
             Deactivate();
-            if (awoken) Send("OnDestroy");
-            destroyed = true;
+            if (awoken && !destroySent) { destroySent = true; Send("OnDestroy"); }
+            if (mark) destroyed = true;
         }
 
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();

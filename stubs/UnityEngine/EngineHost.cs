@@ -153,9 +153,9 @@ namespace UnityEngine
                     var all = new List<GameObject>();
                     Subtree(go, all);
                     foreach (var g in all) { foreach (var c in g.components.ToArray()) c.Deactivate(); g.applied = false; }
-                    foreach (var g in all) foreach (var c in g.components.ToArray()) c.Dispose();
+                    foreach (var g in all) foreach (var c in g.components.ToArray()) c.Dispose(false);
                     go.transform.Siblings().Remove(go.transform);
-                    foreach (var g in all) { g.destroyed = true; objects.Remove(g); }
+                    foreach (var g in all) { foreach (var c in g.components) c.destroyed = true; g.destroyed = true; objects.Remove(g); }
                     return;
                 default: obj.destroyed = true; return;
             }

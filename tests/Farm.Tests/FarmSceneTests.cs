@@ -4,6 +4,7 @@ using System.Threading;
 using Gravity.Farm;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using static FarmSceneHost;
 
@@ -59,6 +60,9 @@ public class FarmSceneTests
 
         pond.ClickCommand.Execute();
         Assert.Equal(ScreenStates.FishCooking, ScreenManagerEx.Instance.GetPeekStateName());
+
+        FarmManager.Instance.BackCommand.Execute();
+        Until(game, () => SceneManager.GetActiveScene().name == "MainMenu");
         Assert.Empty(EngineHost.Exceptions);
     }
 
