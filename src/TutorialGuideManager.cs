@@ -363,6 +363,7 @@ public class TutorialGuideManager : MonoBehaviour
     private Timer dragTimer;
     private bool isDraging;
     private Vector3 startDragPoint;
+    private Coroutine exitContentCoroutine;
     private static TutorialGuideManager instance;
 
     private bool levelOverlapPanelEnabled = false;
@@ -642,7 +643,7 @@ public class TutorialGuideManager : MonoBehaviour
         }
 
         TutorialStageState tutorialStageState = null;
-        if(!stageDictionary.TryGetValue(currentStage, out tutorialStageState))
+        if(!stageDictionary.TryGetValue(currentStage, out tutorialStageState) || tutorialStageState.currentStepInfo == null)
             return;
 
         tutorialStageState.currentStepInfo.ApplyStepCommand();
@@ -798,6 +799,16 @@ public class TutorialGuideManager : MonoBehaviour
         
         if (tutorialStageState.currentStepInfo.CheckConditionSatisfied() == true)
         {
+            for (var i = tutorialStageState.currentIndex;
+                        i <= tutorialStageState.currentIndex + tutorialStageState.currentStepInfo.autoSkipCount;
+                        i++)
+            {
+                tutorialStageState.stepList[i].State = MissionState.Completed;
+                if (tutorialStageState.stepList[i].savePoint)
+                {
+                    SaveConditonTutorialState(tutorialStageState.stepList[i].ralateConditionStage);
+                }
+            }
             tutorialStageState.currentIndex += tutorialStageState.currentStepInfo.autoSkipCount;
             childNode.EnableTutorial = false;
             tutorialStageState.MoveNextStep();
@@ -846,6 +857,10 @@ public class TutorialGuideManager : MonoBehaviour
             tutorialStageState.currentIndex += tutorialStageState.currentStepInfo.autoSkipCount;
             childNode.EnableTutorial = false;
             tutorialStageState.MoveNextStep();
+            if (tutorialStageState.State == MissionState.Completed)
+            {
+                ClientService.Instance.ServerService.SetTutorialState((int)currentStage + 1);
+            }
         }
         else
         {
@@ -891,8 +906,11 @@ public class TutorialGuideManager : MonoBehaviour
         {
             animator.SetBool("Open", false);
         }
-        StopCoroutine(ExitContentPanel());
-        StartCoroutine(ExitContentPanel());
+        if (exitContentCoroutine != null)
+        {
+            StopCoroutine(exitContentCoroutine);
+        }
+        exitContentCoroutine = StartCoroutine(ExitContentPanel());
     }
 
     public IEnumerator ExitContentPanel()
@@ -1189,7 +1207,7 @@ public class TutorialGuideManager : MonoBehaviour
         ConditionTutorialStepItem stepState = null;
         foreach (var item in tutorialStageState.stepList)
         {
-            if (item.stepType == childNode.Step)
+            if (item.stepType == childNode.Step && item.tutorialItem == childNode)
             {
                 stepState = item;
             }
@@ -1280,7 +1298,7 @@ public class TutorialGuideManager : MonoBehaviour
         TutorialGuideStepItem stepState = null;
         foreach (var item in tutorialStageState.stepList)
         {
-            if (item.stepType == childNode.Step)
+            if (item.stepType == childNode.Step && item.tutorialItem == childNode)
             {
                 stepState = item;
             }

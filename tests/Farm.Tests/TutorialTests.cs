@@ -1,6 +1,7 @@
 using Gravity.DataBinding;
 using Gravity.Farm;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using static UiBehaviourTests;
 
@@ -51,14 +52,25 @@ public class TutorialTests
     }
 
     /// <summary>Saves the tutorial at a stage on the local server and starts the game again.</summary>
-    static void StartAt(GameHost game, GuideStageType stage)
+    static void StartAt(GameHost game, GuideStageType stage, System.Action configure = null)
     {
         game.StartGame();
         ClientService.Instance.ServerService.SetTutorialState((int)stage);
         EngineHost.RunFrames(2);
         game.Restart();
-        game.StartGame();
+        StartWith(game, configure);
         Assert.Equal(stage, Guide.CurrentStage);
+    }
+
+    /// <summary>Starts the game with the guide's stages changed first, as its inspector may hold them.</summary>
+    static void StartWith(GameHost game, System.Action configure)
+    {
+        game.Boot();
+        configure?.Invoke();
+        Assert.True(EngineHost.RunUntil(() => game.Startup.ShowStartGameButton, 3000), game.Output);
+        game.Startup.StartGame.Execute();
+        Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 300), game.Output);
+        EngineHost.RunFrames(2);
     }
 
     [Fact]
@@ -94,6 +106,10 @@ public class TutorialTests
         game.StartGame();
         Assert.Equal(GuideStageType.UnlockSpecies, Guide.CurrentStage);
         Assert.True(Guide.CheckStageComplete(GuideStageType.EnterFarm));
+
+        // An element whose counter is already done when it shows completes and saves its stage.
+        Element(new StepModel { Clicks = 1 }, GuideStageType.UnlockSpecies, GuideStepType.ClickUnlockSpecies);
+        Assert.Equal(GuideStageType.ChooseSpecies, Guide.CurrentStage);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -176,6 +192,11 @@ public class TutorialTests
             EngineHost.RunFrames(2);
             Assert.Equal(i == 2, Guide.CheckConditionStageStateComplete(ConditionTutorialStage.SellProduct));
         }
+        Assert.False(Guide.contentPanel.activeSelf);
+
+        // A guide whose element is already done when it shows is saved without showing.
+        Element(new StepModel { Clicks = 1 }, GuideStageType.None, GuideStepType.ClickStart, b => { b.isConditionTutorial = true; b.conditionStage = ConditionTutorialStage.PondCook; });
+        Assert.True(Guide.CheckConditionStageStateComplete(ConditionTutorialStage.PondCook));
         Assert.False(Guide.contentPanel.activeSelf);
     }
 
@@ -275,10 +296,35 @@ public class TutorialTests
     }
 
     [Fact]
+    public void ALastStageWithoutStepsEndsTheTutorialAfterItsClaimAndAtTheNextStart()
+    {
+        using var game = new GameHost();
+        System.Action emptyLastStage = () => Guide.tutorialConfigData.Add(new TutorialGuideManager.TutorialStageState(GuideStageType.MaxCount));
+        StartAt(game, GuideStageType.PondClaim, emptyLastStage);
+        var model = new StepModel();
+        Element(model, GuideStageType.PondClaim, GuideStepType.Claim);
+        ClosePanel();
+        model.Clicks = 1;
+        EngineHost.RunFrames(2);
+        Assert.Equal(GuideStageType.MaxCount, Guide.CurrentStage);
+        Assert.Empty(EngineHost.Exceptions);
+
+        game.Restart();
+        StartWith(game, emptyLastStage);
+        Assert.Equal(GuideStageType.MaxCount, Guide.CurrentStage);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
     public void AStepShownAgainLiftsItsElementAndHighlightTargetsAgain()
     {
         using var game = new GameHost();
-        game.StartGame();
+        // The first stage and the water guide also hold a step of the same type for another extra value.
+        StartWith(game, () =>
+        {
+            Guide.tutorialConfigData[0].stepList.Add(new TutorialGuideManager.TutorialGuideStepItem { stepType = GuideStepType.ClickFarm, targetValue = 1, extraValue = 1 });
+            Guide.conditionTutorialConfig.Find(g => g.stage == ConditionTutorialStage.Water).stepList.Add(new TutorialGuideManager.ConditionTutorialStepItem { stepType = GuideStepType.Drag, ralateConditionStage = ConditionTutorialStage.Water, targetValue = 1, extraValue = (int)SpeciesAction.Food });
+        });
         var glow = new GameObject("Glow");
         var farm = Element(new StepModel(), GuideStageType.EnterFarm, GuideStepType.ClickFarm, b => b.hightLightTargets = new[] { glow });
         ClosePanel();
@@ -292,6 +338,14 @@ public class TutorialTests
         ClosePanel();
         Assert.True(Lifted(farm));
         Assert.Equal(Guide.renderRoot, glow.transform.parent);
+
+        var water = Element(new StepModel { Condition = (int)SpeciesAction.Water }, GuideStageType.None, GuideStepType.Drag, Condition(ConditionTutorialStage.Water));
+        ClosePanel();
+        water.gameObject.SetActive(false);
+        water.gameObject.SetActive(true);
+        Assert.True(Guide.contentPanel.activeSelf);
+        ClosePanel();
+        Assert.True(Lifted(water));
         Assert.Empty(EngineHost.Exceptions);
     }
 }
