@@ -161,6 +161,7 @@ public class Drag : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDragHand
     public void ResetDrag()
     {
         isMoving = false;
+        resetTimer = resetDuration;
         transform.position = initPos;
     }
 }

@@ -241,7 +241,6 @@ public class FruiterManager : FarmManager
         if (IsShowInvade == false)
         {
             IsHideTool = true;
-            InitPosition();
 
             if (CurPestType == Garden.PestType.Caterpillar)
             {
@@ -255,6 +254,7 @@ public class FruiterManager : FarmManager
             {
                 CurPestType = UnityEngine.Random.Range(0, 9)> 5? Garden.PestType.Spider: Garden.PestType.Caterpillar;
             }
+            InitPosition();
             IsHideTool = true;
             IsShowInvade = true;
             if (CurPestType == Garden.PestType.Caterpillar)
@@ -322,16 +322,16 @@ public class FruiterManager : FarmManager
     {
         if (CurPestType == Garden.PestType.Spider)
         {
-            KillTransform.parent.localPosition = killSpiderPos.InitTransform.position;
+            KillTransform.parent.localPosition = killSpiderPos.InitTransform.localPosition;
             KillTransform.localPosition = Vector2.zero;
         }
 
         if (CurPestType == Garden.PestType.Caterpillar)
         {
-            ClampTransform.parent.localPosition = clampPos.InitTransform.position;
+            ClampTransform.parent.localPosition = clampPos.InitTransform.localPosition;
             ClampTransform.localPosition = Vector2.zero;
 
-            BottleTransform.localPosition = bottleSpiderPos.InitTransform.position;
+            BottleTransform.localPosition = bottleSpiderPos.InitTransform.localPosition;
         }
     }
 
@@ -362,7 +362,7 @@ public class FruiterManager : FarmManager
 
     public void MoveOutBottle()
     {
-        BottleTransform.localPosition = bottleSpiderPos.InitTransform.position;
+        BottleTransform.localPosition = bottleSpiderPos.InitTransform.localPosition;
     }
 
     public void ShowBasket()

@@ -158,6 +158,7 @@ public class LayEggsViewModel : BindableMonoBehaviour
                 if (selectHenHouseItemModel == null)
                 {
                     Debug.LogError("selectHenHouseItemModel is null");
+                    return;
                 }
 
                 flyTargetConfig.targetTransform = selectHenHouseItemModel.nestParent;
@@ -173,6 +174,7 @@ public class LayEggsViewModel : BindableMonoBehaviour
                 if (selectHenHouseItemModel == null)
                 {
                     Debug.LogError("selectHenHouseItemModel is null");
+                    return;
                 }
 
                 flyTargetConfig.targetTransform = selectHenHouseItemModel.henParent;

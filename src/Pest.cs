@@ -56,6 +56,7 @@ public class Pest : MonoBehaviour
             case PestType.Spider:
             case PestType.Locust:
             case PestType.Caterpillar:
+                isStart = true;
                 break;
             case PestType.Mew:
                 moveTweener = transform.DOLocalMove(pos, 2f * GetMulriple(true)).SetEase(Ease.Linear);

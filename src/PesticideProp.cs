@@ -79,7 +79,7 @@ public class PesticideProp : MonoBehaviour
                 transform.localPosition = bottle.localPosition + new Vector3(0, 250, 0);
                 Transform child = transform.GetChild(0);
                 child.SetParent(bottle);
-                int index = UnityEngine.Random.Range(0, 1);
+                int index = UnityEngine.Random.Range(0, 2);
                 child.GetComponent<Pest>().Death(bottle.GetChild(index).position);
             }
         }

@@ -101,9 +101,10 @@ public class RestControl : BindableMonoBehaviour
             gameTimer.Update();
             if (gameTimer.IsEnd)
             {
-                // gameTimer is reset only when UpdateState leaves a rest, so each request follows
-                // a full gameDuration of unlocked play.
+                // gameTimer is reset on each request and when UpdateState leaves a rest, so each
+                // request follows a full gameDuration of unlocked play.
                 ClientService.Instance.ServerService.EnterRest();
+                gameTimer.Reset();
             }
         }
     }

@@ -4,6 +4,7 @@ using System.Threading;
 using Gravity.Farm;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 using static FarmSceneHost;
@@ -45,6 +46,13 @@ public class FarmSceneTests
         // The owl flies in; once the trumpet is out, blowing it at the owl drives it away.
         Until(game, () => manager.trumpet.CanHide());
         Touch(manager.trumpet, "OnTriggerEnter2D", manager.pestList[0]);
+        // A spider that comes in with the trumpet out falls when blown at.
+        var spider = manager.pestList[1];
+        spider.type = PestType.Spider;
+        manager.ShowPest(1);
+        Touch(manager.trumpet, "OnTriggerEnter2D", spider);
+        Assert.True(spider.IsDeath());
+        Until(game, () => spider.transform.localPosition.y == -850);
         Until(game, () => pond.CurrentAction == SpeciesAction.Claim);
         Until(game, () => pond.CanShowCooking && pond.CanDoAction);
         return pond;
@@ -56,7 +64,7 @@ public class FarmSceneTests
         using var game = new GameHost();
         var pond = RaiseLobsters(game);
         Assert.Equal(5, GameStateManager.Instance.StateMsg.SpeciesStates[pond.ID].CurrentState);
-        Assert.Equal(1, FishpondManager.Instance.InvadeComplete);
+        Assert.Equal(2, FishpondManager.Instance.InvadeComplete);
 
         pond.ClickCommand.Execute();
         Assert.Equal(ScreenStates.FishCooking, ScreenManagerEx.Instance.GetPeekStateName());
@@ -124,6 +132,12 @@ public class FarmSceneTests
         garden.NestData.idleDuration = 0;
         // Pests take turns: after spiders come caterpillars and the other way round.
         manager.CurPestType = pest == Garden.PestType.Spider ? Garden.PestType.Caterpillar : Garden.PestType.Spider;
+        // The pest's tool lies where its drag in an earlier invasion ended.
+        var tool = pest == Garden.PestType.Spider ? manager.KillTransform : manager.ClampTransform;
+        tool.GetComponent<Drag>().OnBeginDrag(new PointerEventData { position = Vector2.zero });
+        tool.GetComponent<Drag>().OnDrag(new PointerEventData { position = new Vector2(300, 200) });
+        tool.GetComponent<Drag>().OnEndDrag(new PointerEventData());
+        Assert.Equal(new Vector3(300, 200, 0), tool.localPosition);
         try
         {
             while (garden.CurrentAction != SpeciesAction.Invade)
@@ -138,6 +152,7 @@ public class FarmSceneTests
             }
             Until(game, () => manager.IsShowInvade);
             Assert.Equal(pest, garden.CurPestType);
+            Assert.Equal(Vector3.zero, tool.localPosition);
             if (pest == Garden.PestType.Caterpillar)
             {
                 foreach (var caterpillar in garden.caterpillars)
@@ -180,6 +195,15 @@ public class FarmSceneTests
         Assert.Equal(SpeciesAction.Detroy, garden.CurrentAction);
         Drop(FruitTool(SpeciesAction.Detroy), garden);
         Until(game, () => garden.CurrentAction == SpeciesAction.ChooseSpecies);
+
+        // On a scaled, offset canvas the tool goes back to its start spot.
+        var canvas = manager.transform.parent;
+        canvas.localScale = new Vector3(0.5f, 0.5f, 1);
+        canvas.localPosition = new Vector3(540, 960, 0);
+        var start = (pest == Garden.PestType.Spider ? manager.killSpiderPos : manager.clampPos).InitTransform;
+        start.localPosition = new Vector3(-300, 100, 0);
+        manager.InitPosition();
+        Assert.Equal(start.position, tool.parent.position);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -335,7 +359,11 @@ public class FarmSceneTests
         var rest = BuildRest(3, 600);
         EngineHost.RunFrames(140);
         Assert.False(rest.EnableRest);
+        // The play time ends: one request to rest reaches the server, not one a frame.
+        int pushes = 0;
+        ClientService.Instance.PushPlayerDataEvent += buffer => pushes++;
         Until(game, () => rest.EnableRest, 100);
+        Assert.Equal(1, pushes);
         Assert.False(rest.EnableNightRest);
         Assert.StartsWith("00:09:", rest.Countdown);
 
