@@ -1,8 +1,8 @@
 /*
  * Sends analytics events to WBServiceProvider.SendEvent as a name plus string fields. An enum or
  * string event is sent as its own text with a null dictionary; any other object is sent under its
- * type name, with every public instance field turned into text by ToString. SendStandardEvent does
- * nothing.
+ * type name, with every public instance field turned into text by ToString (a null field into an
+ * empty string). SendStandardEvent does nothing.
  */
 using System.Collections.Generic;
 using System.Reflection;
@@ -58,9 +58,8 @@ public class VIAnalyticsProvider : IAnalyticsProvider
             {
                 var fieldType = fieldInfo.FieldType;
                 var fieldName = fieldInfo.Name;
-                // A null field value makes ToString throw, so every public field must be set
-                // before the event is sent.
-                var value = fieldInfo.GetValue(obj).ToString();
+                // A field left null is sent as an empty string.
+                var value = System.Convert.ToString(fieldInfo.GetValue(obj));
                 if (fieldType.IsEnum)
                 {
                     value = value.ToString();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Gravity.Farm;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -103,7 +104,13 @@ public class CloudSyncTests
         using var _ = replies;
         UnlockASpecies();
         CloudStorageService.Instance.Sync();
+        // A second sync before the reply (no frame runs to handle it) waits for it.
+        Assert.True(SpinWait.SpinUntil(() => Cloud(online).Last() == NetMsgCode.Sync_CloudDocument, 2000));
+        CloudStorageService.Instance.Sync();
+        SpinWait.SpinUntil(() => Cloud(online).Length > 3, 500);
         Assert.True(Online.Pump(() => replies.List.Contains("Sync Success")), online.Game.Output);
+        Online.Pump(() => false, 20);
+        Assert.Equal(new[] { "Upload Success", "Sync Success" }, replies.List);
         Assert.Equal(NetMsgCode.Sync_CloudDocument, Cloud(online).Last());
         AssertTheServerHoldsTheDevicesDocuments(online);
 

@@ -74,6 +74,32 @@ public class ShopAdsTests
     }
 
     [Fact]
+    public void GoldFromAShopItemOrAnAdRewardIsCredited()
+    {
+        using var game = new GameHost();
+        game.StartGame();
+        var data = GameDataSet.Instance;
+        var ad = data.GetAdvertisementItemData("Ad_FreeDiamond");
+        var rewards = ad.RewardItems;
+        data.currencyItemDataDictionary["Gold100"] = new CurrencyItemData { ItemType = ItemType.Currency, ItemID = "Gold100", CurrencyType = CurrencyType.Gold, Amount = 100 };
+        data.shopItemDataDictionary["Shop_Gold100_Diamond"] = new ShopItemData { Category = ItemType.Currency, Currency = CurrencyType.Diamond, DefaultPrice = 10, ItemRef = new ItemReferenceData(ItemType.Currency, "Gold100") };
+        ad.RewardItems = new List<Reward> { new Reward(ItemType.Currency, "Gold100", 2) };
+        try
+        {
+            Assert.Equal(new[] { InventoryResult.Success }, BuyShopItem("Shop_Gold100_Diamond"));
+            Assert.Equal((1100L, 40L), (ClientPlayer.Gold, ClientPlayer.Diamond));
+            Assert.Equal(new[] { ViewAdResult.Success }, PlayAd(AdCategory.FreeGacahbox));
+            Assert.Equal((1300L, 1300L, 40L), (ServerPlayer.Gold, ClientPlayer.Gold, ClientPlayer.Diamond));
+        }
+        finally
+        {
+            ad.RewardItems = rewards;
+            data.currencyItemDataDictionary.Remove("Gold100");
+            data.shopItemDataDictionary.Remove("Shop_Gold100_Diamond");
+        }
+    }
+
+    [Fact]
     public void ARealMoneyPurchaseIsUnpaidAndGrantsNothing()
     {
         using var game = new GameHost();
@@ -164,6 +190,24 @@ public class ShopAdsTests
         Assert.Equal(new[] { ViewAdResult.Success }, PlayAd(AdCategory.FreeGacahbox));
         Assert.Equal(AdsItemSate.Finish, GameStateManager.Instance.StateMsg.AdItemStates["Ad_FreeDiamond"].ItemState);
         Assert.Equal(new[] { ViewAdResult.Failed }, PlayAd(AdCategory.FreeGacahbox));
+
+        // The player comes back the next day: the daily count starts again; no daily missions are configured.
+        ServerPlayer.LastLogin = ServerPlayer.LastLogin.AddDays(-1);
+        game.Restart();
+        game.StartGame();
+        var state = GameStateManager.Instance.StateMsg.AdItemStates["Ad_FreeDiamond"];
+        Assert.Equal((0, AdsItemSate.CountDownComplete), (state.ViewCount, state.ItemState));
+        Assert.Equal(new[] { ViewAdResult.Success }, PlayAd(AdCategory.FreeGacahbox));
+        Assert.Null(GameDataSet.Instance.GetDailyMissionData(1));
+    }
+
+    [Fact]
+    public void AnAnalyticsEventWithAFieldLeftNullIsSent()
+    {
+        using var game = new GameHost();
+        game.StartGame();
+        AnalyticsManager.Instance.SendEvent(new ShopAdsScenesTests.Harvest { count = 3 });
+        Assert.Contains("[Analytics] Harvest fruit=, count=3", game.Output);
     }
 
     [Theory]

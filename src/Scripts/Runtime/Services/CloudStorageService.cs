@@ -20,6 +20,7 @@ namespace Gravity.Farm
 
         private CloudDocumentPackage serverPackage;
         private CloudDocumentPackage localPackage;
+        private CloudDocumentPackage nextPackage;
         private JsonDiffPatch jdp;
 
         private SyncMode syncMode;
@@ -27,6 +28,8 @@ namespace Gravity.Farm
         private bool initialized;
         private bool enableSync;
         private int uploadCounter;
+        // Set while an upload or a sync waits for its reply, whose package is the next diff's base.
+        private volatile bool waitingReply;
 
         private WorkerThread worker;
         private SessionController session;
@@ -135,6 +138,7 @@ namespace Gravity.Farm
 
             syncMode = mode;
             enableSync = true;
+            waitingReply = false;
 
             worker = new WorkerThread(DoSyncToServer);
             worker.Start();
@@ -159,6 +163,8 @@ namespace Gravity.Farm
                 return;
             }
 
+            // Made here, on the thread that changes the documents; the worker only compares and sends.
+            nextPackage = DatabaseService.Instance.CreateDocumentPackage();
             worker.DoWork();
         }
 
@@ -169,6 +175,7 @@ namespace Gravity.Farm
                 Debug.LogErrorFormat("OnReplySyncCloudDocument, result={0}", result);
 
                 syncMode = SyncMode.Full;
+                waitingReply = false;
 
                 return;
             }
@@ -177,6 +184,7 @@ namespace Gravity.Farm
 
             serverPackage = localPackage;
             syncMode = SyncMode.Diff;
+            waitingReply = false;
         }
 
         private void OnReplyUploadCloudDocument(CloudStorageResult result)
@@ -193,6 +201,7 @@ namespace Gravity.Farm
                 {
                     uploadCounter++;
                 }
+                waitingReply = false;
                 return;
             }
 
@@ -201,21 +210,28 @@ namespace Gravity.Farm
             uploadCounter = 0;
             syncMode = SyncMode.Diff;
             serverPackage = localPackage;
+            waitingReply = false;
         }
 
         private void DoSyncToServer()
         {
+            if (waitingReply)
+            {
+                return;
+            }
+
             if (enableDebug)
             {
                 sw.Reset();
                 sw.Start();
             }
 
-            localPackage = DatabaseService.Instance.CreateDocumentPackage();
+            localPackage = nextPackage;
             var changed = true;
 
             if (syncMode == SyncMode.Full)
             {
+                waitingReply = true;
                 ClientNetworkService.Instance.ServerService.UploadCloudDocument(localPackage);
             }
             else
@@ -223,6 +239,7 @@ namespace Gravity.Farm
                 var package = CreatePatch();
                 if (CheckChanged(package))
                 {
+                    waitingReply = true;
                     ClientNetworkService.Instance.ServerService.SyncCloudDocument(package);
                 }
                 else

@@ -1,6 +1,9 @@
+using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using Newtonsoft.Json.Linq;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 
 namespace Gravity.Farm
@@ -15,12 +18,15 @@ namespace Gravity.Farm
         internal Version versionDoc;
         internal Metadata metadataDoc;
 
-        private bool savePlayer;
-        private bool saveInventory;
-        private bool saveState;
-        private bool saveVersion;
+        // The documents as text, made on the thread that changes them; null when there is
+        // nothing to save.
+        private string savePlayer;
+        private string saveInventory;
+        private string saveState;
+        private string saveVersion;
 
         private WorkerThread worker;
+        private readonly object saveLock = new object();
 
         private EncryptionService encryptionService;
         private StringEnumConverter enumConverter;
@@ -159,7 +165,7 @@ namespace Gravity.Farm
                 if (versionDoc.saveVersion != "1.0.0")
                 {
                     // 从当前Save版本号升级到最新Save版本        
-                    metadataDoc = LoadFromJson<Metadata>(MetadataDocPath);
+                    metadataDoc = LoadFromJson<Metadata>(MetadataDocPath) ?? new Metadata();
                     return UpgradeSave();
                 }
                 else
@@ -256,51 +262,55 @@ namespace Gravity.Farm
 
         private void SaveDocuments()
         {
-            if (enableDebug)
+            // UpdateAll runs this on its caller's thread while the worker may run it too.
+            lock (saveLock)
             {
-                sw.Reset();
-                sw.Start();
-            }
+                if (enableDebug)
+                {
+                    sw.Reset();
+                    sw.Start();
+                }
 
-            if (savePlayer)
-            {
-                savePlayer = false;
-                SaveToJson(playerDoc, PlayerDocPath);
+                var json = Interlocked.Exchange(ref savePlayer, null);
+                if (json != null)
+                {
+                    SaveToJson(new JRaw(json), PlayerDocPath);
 
-                metadataDoc.playerDocVersion++;
-            }
+                    metadataDoc.playerDocVersion++;
+                }
 
-            if (saveInventory)
-            {
-                saveInventory = false;
-                SaveToJson(inventoryDoc, InventoryDocPath);
+                json = Interlocked.Exchange(ref saveInventory, null);
+                if (json != null)
+                {
+                    SaveToJson(new JRaw(json), InventoryDocPath);
 
-                metadataDoc.inventoryDocVersion++;
-            }
+                    metadataDoc.inventoryDocVersion++;
+                }
 
-            if (saveState)
-            {
-                saveState = false;
-                SaveToJson(stateDoc, StateDocPath);
+                json = Interlocked.Exchange(ref saveState, null);
+                if (json != null)
+                {
+                    SaveToJson(new JRaw(json), StateDocPath);
 
-                metadataDoc.stateDocVersion++;
-            }
+                    metadataDoc.stateDocVersion++;
+                }
 
-            if (saveVersion)
-            {
-                saveVersion = false;
-                SaveToJson(versionDoc, VersionDocPath);
+                json = Interlocked.Exchange(ref saveVersion, null);
+                if (json != null)
+                {
+                    SaveToJson(new JRaw(json), VersionDocPath);
 
-                metadataDoc.versionDocVersion++;
-            }
+                    metadataDoc.versionDocVersion++;
+                }
 
-            // Save metadata anyway
-            SaveToJson(metadataDoc, MetadataDocPath);
+                // Save metadata anyway
+                SaveToJson(metadataDoc, MetadataDocPath);
 
-            if (enableDebug)
-            {
-                sw.Stop();
-                UnityEngine.Debug.LogFormat("SaveDocuments cost: {0}ms", sw.Elapsed.TotalMilliseconds);
+                if (enableDebug)
+                {
+                    sw.Stop();
+                    UnityEngine.Debug.LogFormat("SaveDocuments cost: {0}ms", sw.Elapsed.TotalMilliseconds);
+                }
             }
         }
 
@@ -311,7 +321,7 @@ namespace Gravity.Farm
                 UnityEngine.Debug.LogFormat("Update {0}", doc.GetType().Name);
             }
 
-            savePlayer = true;
+            savePlayer = JsonConvert.SerializeObject(doc, enumConverter);
             worker.DoWork();
         }
 
@@ -322,7 +332,7 @@ namespace Gravity.Farm
                 UnityEngine.Debug.LogFormat("Update {0}", doc.GetType().Name);
             }
 
-            saveInventory = true;
+            saveInventory = JsonConvert.SerializeObject(doc, enumConverter);
             worker.DoWork();
         }
 
@@ -333,7 +343,7 @@ namespace Gravity.Farm
                 UnityEngine.Debug.LogFormat("Update {0}", doc.GetType().Name);
             }
 
-            saveState = true;
+            saveState = JsonConvert.SerializeObject(doc, enumConverter);
             worker.DoWork();
         }
 
@@ -344,16 +354,16 @@ namespace Gravity.Farm
                 UnityEngine.Debug.LogFormat("Update {0}", doc.GetType().Name);
             }
 
-            saveVersion = true;
+            saveVersion = JsonConvert.SerializeObject(doc, enumConverter);
             worker.DoWork();
         }
 
         public void UpdateAll()
         {
-            savePlayer = true;
-            saveInventory = true;
-            saveState = true;
-            saveVersion = true;
+            savePlayer = JsonConvert.SerializeObject(playerDoc, enumConverter);
+            saveInventory = JsonConvert.SerializeObject(inventoryDoc, enumConverter);
+            saveState = JsonConvert.SerializeObject(stateDoc, enumConverter);
+            saveVersion = JsonConvert.SerializeObject(versionDoc, enumConverter);
 
             SaveDocuments();
         }

@@ -68,6 +68,9 @@ namespace Gravity.Farm
                 {
                     kpiConfigDictionary.Add(config.Type, config);
                 }
+
+                // No table holds daily missions: a lookup finds none.
+                dailyMissionDataDictionary = new Dictionary<int, DailyMissionData>();
             }
 
             {

@@ -109,6 +109,12 @@ namespace Gravity.Farm
         private void DailyReset()
         {
             ResetDailyMission();
+            foreach (var adState in state.AdItemStates.Values)
+            {
+                adState.ViewCount = 0;
+                if (adState.ItemState == AdsItemSate.Finish)
+                    adState.ItemState = AdsItemSate.CountDownComplete;
+            }
         }
 
         #endregion
@@ -399,6 +405,9 @@ namespace Gravity.Farm
 
             switch (currencyItemData.CurrencyType)
             {
+                case CurrencyType.Gold:
+                    AddGold(currencyItemData.Amount);
+                    break;
                 case CurrencyType.Diamond:
                     AddDiamond(currencyItemData.Amount);
                     break;
@@ -419,6 +428,11 @@ namespace Gravity.Farm
         {
             switch (currencyType)
             {
+                case CurrencyType.Gold:
+                    {
+                        AddGold(amount);
+                        break;
+                    }
                 case CurrencyType.Diamond:
                     {
                         AddDiamond(amount);
@@ -688,6 +702,7 @@ namespace Gravity.Farm
             {
                 speciesState.CurrentState = 0;
                 InitSpeciesSeq(species);
+                data = gameData.GetSequence(speciesState.SeqID).actions;
             }
             else
             {

@@ -4,7 +4,8 @@
  * Rfc2898DeriveBytes (PBKDF2) from two password and salt pairs set in the inspector. Init then
  * builds the cipher and HMAC from them, so EncodeString, DecodeString and GetHmac all depend on
  * Awake having run. The static EncryptString and DecryptString do the stream work and accept any
- * configured SymmetricAlgorithm.
+ * configured SymmetricAlgorithm. Each encryption takes a random IV that is stored with the
+ * ciphertext; the derived IV only reads data written before that.
  */
 using System.IO;
 using System.Security.Cryptography;
@@ -108,10 +109,10 @@ namespace Gravity.Farm {
         }
 
         /// <summary>
-        /// With encryption on, the result is AES ciphertext padded to whole 16 byte blocks: a 5
-        /// byte string gives 16 bytes, and a 16 byte string gives 32 because a full padding block
-        /// is added. Without encryption the result is plain UTF-8, and DecodeString must run with
-        /// the same setting.
+        /// With encryption on, the result is a format byte, a random 16 byte IV and AES ciphertext
+        /// padded to whole 16 byte blocks: a 5 byte string gives 33 bytes, and a 16 byte string
+        /// gives 49 because a full padding block is added. Without encryption the result is plain
+        /// UTF-8, and DecodeString must run with the same setting.
         /// </summary>
         public byte[] EncodeString(string content)
         {
@@ -158,7 +159,15 @@ namespace Gravity.Farm {
             string result = null;
             using (MemoryStream memoryStream = new MemoryStream(data))
             {
-                using (ICryptoTransform transform = codec.CreateDecryptor(codec.Key, codec.IV))
+                // Data from EncryptString holds a format byte and its own IV before the whole
+                // blocks; data of whole blocks only was encrypted with the codec's IV.
+                byte[] iv = codec.IV;
+                if (data.Length % iv.Length == 1)
+                {
+                    memoryStream.ReadByte();
+                    memoryStream.Read(iv, 0, iv.Length);
+                }
+                using (ICryptoTransform transform = codec.CreateDecryptor(codec.Key, iv))
                 {
                     using (CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Read))
                     {
@@ -178,10 +187,17 @@ namespace Gravity.Farm {
         public static byte[] EncryptString(string content, SymmetricAlgorithm codec)
         {
             byte[] result = null;
+            byte[] iv = new byte[codec.BlockSize / 8];
+            using (RandomNumberGenerator random = RandomNumberGenerator.Create())
+            {
+                random.GetBytes(iv);
+            }
 
             using (MemoryStream memoryStream = new MemoryStream())
             {
-                using (ICryptoTransform transform = codec.CreateEncryptor(codec.Key, codec.IV))
+                memoryStream.WriteByte(1);
+                memoryStream.Write(iv, 0, iv.Length);
+                using (ICryptoTransform transform = codec.CreateEncryptor(codec.Key, iv))
                 {
                     using (CryptoStream cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write))
                     {
