@@ -38,8 +38,8 @@ public class ConnectionController : MonoBehaviour
     NetConnectionStatus lastStatus = NetConnectionStatus.Disconnected;
     NetClient netClient;
     /// <summary>
-    /// Counts timed-out reconnection attempts; it is reset to 0 when an automatic retry cycle
-    /// begins.
+    /// Counts failed reconnection attempts, timed out or disconnected; it is reset to 0 when a drop
+    /// of a live connection begins an automatic retry cycle.
     /// </summary>
     int counter;
 
@@ -289,15 +289,28 @@ public class ConnectionController : MonoBehaviour
     void OnDisconnected()
     {
         logger.Info("OnDisconnected");
+        var lastState = currentState;
         currentState = NetworkState.Disconnected;
         if (Disconnected != null)
         {
              Disconnected();
         }
 
-        // counter restarts at 0 here; later attempts come from OnReconnectionTimeout.
-        if (RetryConnection) {
+        // A disconnect that ends a reconnection attempt counts like its timeout.
+        if (lastState == NetworkState.Reconnecting)
+        {
+            StopTimeout();
+            OnReconnectionTimeout();
+            return;
+        }
+
+        // counter restarts at 0 when a live connection drops; later attempts come from
+        // OnReconnectionTimeout. A first connect that fails is left to its connect timeout.
+        if (lastState == NetworkState.Connected)
+        {
             counter = 0;
+        }
+        if (RetryConnection && lastState != NetworkState.Connecting) {
             DoReconnection ();
             return;
         }
@@ -344,14 +357,15 @@ public class ConnectionController : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses one shared timeout slot: it logs an error if a task is still pending, then schedules
-    /// action through TimeService after connectTimeout seconds.
+    /// Uses one shared timeout slot: it logs an error and stops a task that is still pending, then
+    /// schedules action through TimeService after connectTimeout seconds.
     /// </summary>
     void StartTimeout(Action action)
     {
         if (timeoutTask != null)
         {
             logger.Error("Task is already started");
+            TimeService.Instance.StopTask(timeoutTask);
         }
 
         timeoutTask = TimeService.Instance.CreateScheduledAction(action, TimeSpan.FromSeconds(connectTimeout));

@@ -177,8 +177,10 @@ public class GameLogin : BindableMonoBehaviour, ITask
     #region Event handlers
     void ChangeToOffline()
     {
-        // Shared fallback for every failure: the local server begins the game, networking is
-        // disabled before disconnecting, and done lets the task sequence continue.
+        // Shared fallback for every failure: the network timeout is stopped, the local server begins
+        // the game, networking is disabled before disconnecting, and done lets the task sequence
+        // continue.
+        StopTimeout();
         CurrentState = State.EnterGame;
         LocalServerService.Instance.BeginGame();
         ConnectionController.Instance.DisableNetwork = true;
@@ -199,8 +201,8 @@ public class GameLogin : BindableMonoBehaviour, ITask
     {
         CurrentState = State.CheckVersion;
         ClientNetworkService.Instance.ServerService.GetServerVersion();
-        // This timeout covers the version check and the login. Only a successful login stops it;
-        // if it expires, play switches to offline.
+        // This timeout covers the version check and the login. A successful login or the offline
+        // fallback stops it; if it expires, play switches to offline.
         StartTimeout(() =>
         {
             OnNetworkTimeout();

@@ -213,9 +213,10 @@ public class SessionController : MonoBehaviour
     void OnDisconnected()
     {
         logger.Info("OnDisconnected");
-        // Only the state becomes Invalid; hasLoggedIn and loginToken are kept for the next
-        // reconnect.
+        // The state becomes Invalid and a pending request's timeout is stopped; hasLoggedIn and
+        // loginToken are kept for the next reconnect.
         currentState = SessionState.Invalid;
+        StopTimeout();
         if (LoggedOut != null)
         {
             LoggedOut();
@@ -313,8 +314,8 @@ public class SessionController : MonoBehaviour
 
 
     /// <summary>
-    /// Uses one shared timeout slot for all requests: it logs an error if a task is still pending,
-    /// then schedules action after timeout seconds.
+    /// Uses one shared timeout slot for all requests: it logs an error and stops a task that is
+    /// still pending, then schedules action after timeout seconds.
     /// </summary>
     void StartTimeout(Action action)
     {
@@ -322,6 +323,7 @@ public class SessionController : MonoBehaviour
         if (timeoutTask != null)
         {
             logger.Error("Task is already started");
+            TimeService.Instance.StopTask(timeoutTask);
         }
 
         timeoutTask = TimeService.Instance.CreateScheduledAction(action, TimeSpan.FromSeconds(timeout));

@@ -151,6 +151,9 @@ public class OnlineTests
         Assert.True(online.WaitForStartButton(), online.Game.Output);
         Assert.True(ConnectionController.Instance.DisableNetwork);
         Assert.Equal(new[] { NetMsgCode.Get_ServerVersion }, online.Received);
+        // The login's network timeout does not fall back to offline a second time.
+        EngineHost.RunFrames(600);
+        Assert.DoesNotContain("Network Timeout", online.Game.Output);
     }
 
     [Theory]
@@ -192,11 +195,23 @@ public class OnlineTests
         Assert.True(Online.Pump(() => events.Contains("Reconnected")), online.Game.Output);
         Assert.Equal(ConnectionController.NetworkState.Connected, connection.CurrentState);
 
+        var port = online.Server.Port;
         online.Server.Stop();
         online.Server = null;
         Assert.True(Online.Pump(() => events.Contains("ReconnectionFailed"), 2000), online.Game.Output);
         Assert.Equal(new[] { "Connected", "Disconnected", "Reconnected", "Disconnected", "ReconnectionFailed" }, events);
         Assert.Equal(ConnectionController.NetworkState.Disconnected, connection.CurrentState);
+
+        // Connected by hand after the failed retries, a later drop is retried again.
+        online.Server = new GameServer(port);
+        online.Server.Start();
+        connection.Disconnect();
+        connection.Connect();
+        Assert.True(Online.Pump(() => connection.CurrentState == ConnectionController.NetworkState.Connected), online.Game.Output);
+        online.Server.Stop();
+        online.Server = null;
+        Assert.True(Online.Pump(() => events.Count(e => e == "ReconnectionFailed") == 2, 2000), online.Game.Output);
+        Assert.Equal(new[] { "Connected", "Disconnected", "ReconnectionFailed" }, events.Skip(5));
     }
 
     [Fact]
@@ -214,10 +229,16 @@ public class OnlineTests
         Assert.Equal(SessionController.SessionState.Login, Online.Session.CurrentState);
         Online.Session.Logout();
         Assert.True(Online.Pump(() => Online.Session.CurrentState == SessionController.SessionState.Logout), online.Game.Output);
+        // A logout sent while the login waits for its reply: the login's timeout ends with it.
+        Online.Session.Login();
+        Online.Session.Logout();
+        Assert.True(Online.Pump(() => Online.Session.CurrentState == SessionController.SessionState.Logout), online.Game.Output);
         Online.Session.Logout();
         Online.Session.Login();
         Assert.True(Online.Pump(() => Online.Session.CurrentState == SessionController.SessionState.Login), online.Game.Output);
-        Assert.Equal(new[] { NetMsgCode.Logout, NetMsgCode.Login }, online.Received.Skip(LoggedIn.Length + 2));
+        Assert.Equal(new[] { NetMsgCode.Logout, NetMsgCode.Login, NetMsgCode.Logout, NetMsgCode.Login }, online.Received.Skip(LoggedIn.Length + 2));
+        EngineHost.RunFrames(600);
+        Assert.Equal(SessionController.SessionState.Login, Online.Session.CurrentState);
 
         var token = Online.Session.LoginToken;
         online.Server.Drop(SystemInfo.deviceUniqueIdentifier);
@@ -226,6 +247,15 @@ public class OnlineTests
         Assert.Equal(NetMsgCode.Reconnect, online.Received.Last());
         Assert.Equal(token, Online.Session.LoginToken);
         Assert.Equal(token, online.Server.Find(SystemInfo.deviceUniqueIdentifier).LoginToken);
+
+        // The connection ends while a logout waits for its reply: no timeout settles the session
+        // while there is no connection.
+        online.Server.Stop();
+        online.Server = null;
+        Online.Session.Logout();
+        Assert.True(Online.Pump(() => Online.Session.CurrentState == SessionController.SessionState.Invalid), online.Game.Output);
+        EngineHost.RunFrames(600);
+        Assert.Equal(SessionController.SessionState.Invalid, Online.Session.CurrentState);
     }
 
     [Fact]
@@ -254,6 +284,12 @@ public class OnlineTests
         Press("Reconnect", ConnectionController.NetworkState.Connected, SessionController.SessionState.Login);
         Assert.True(Online.Pump(() => online.Received.Length > before));
         Assert.Equal(new[] { NetMsgCode.Reconnect }, online.Received.Skip(before));
+
+        // A second Reconnect while the first still connects: the first's timeout ends with it.
+        connection.Reconnect();
+        Press("Reconnect", ConnectionController.NetworkState.Connected, SessionController.SessionState.Login);
+        EngineHost.RunFrames(300);
+        Assert.Equal(ConnectionController.NetworkState.Connected, connection.CurrentState);
     }
 
     [Theory]
