@@ -18,6 +18,7 @@ public class ComponentAutoHide : MonoBehaviour
 
     private void OnDisable()
     {
+        StopAllCoroutines();
         SetEnable(true);
     }
 

@@ -107,6 +107,9 @@ public class EmojiEffect : BaseMeshEffect {
 		// Update image list
 		foreach (var tag in tagList) {
 			tag.image = CreateImage (tag.spriteName);
+			if (tag.image == null) {
+				continue;
+			}
 			Vector3 offset = (tag.offset + (Vector3)pivotOffset) * scale;
 			tag.image.rectTransform.anchoredPosition = tag.position + offset;
 			tag.image.rectTransform.sizeDelta = tag.size;
@@ -198,11 +201,11 @@ public class EmojiEffect : BaseMeshEffect {
 			float offsetY = 0f;
 			var offsetXGroup = match.Groups["offsetx"];
 			if (offsetXGroup.Success) {
-				offsetX = float.Parse(offsetXGroup.Value);
+				offsetX = float.Parse(offsetXGroup.Value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			var offsetYGroup = match.Groups["offsety"];
 			if (offsetYGroup.Success) {
-				offsetY = float.Parse(offsetYGroup.Value);
+				offsetY = float.Parse(offsetYGroup.Value, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			TagItem item = new TagItem();
 			item.charIndex = charIndex;

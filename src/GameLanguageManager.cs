@@ -152,6 +152,7 @@ public class GameLanguageManager : MonoBehaviour
 
     public global::Language GetCurrenttype(global::Language type)
     {
+        type = currentType;
         if (languageUnitDictionary != null)
         {
             foreach (KeyValuePair<string, List<Language>> kvp in languageUnitDictionary)

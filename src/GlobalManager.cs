@@ -298,8 +298,9 @@ public class AdvertisementItemModel : Gravity.DataBinding.BindableObject
 
     public void SetItemState(AdvertisementItemState msg)
     {
-        // Replaces the state and listens to the new instance, then notifies every property because
+        // Replaces the state and listens to the new instance only, then notifies every property because
         // all the state-derived values may have changed at once.
+        this.nestState.PropertyChanged -= OnStatePropertyChanged;
         this.nestState = msg;
         this.nestState.PropertyChanged += OnStatePropertyChanged;
         this.NotifyAllPropertiesChanged();
@@ -423,9 +424,8 @@ public class ShopCurrencyItemModel : ShopItemModel
 
     public bool IsExtra
     {
-        // True whenever Extra is non-null, including an empty string, for which ExtraAmount
-        // returns 0.
-        get { return this.nestedCurrencyItemData.Extra != null; }
+        // True whenever Extra names an item; null or an empty string means no bonus.
+        get { return !string.IsNullOrEmpty(this.nestedCurrencyItemData.Extra); }
     }
 
     public ShopCurrencyItemModel(string shopItemID, ShopItemData shopItemData, CurrencyItemData currencyItemData) : base(shopItemID, shopItemData)
@@ -582,11 +582,16 @@ public class SkinItemModel : Gravity.DataBinding.BindableObject
     private Drag drag;
     /// <summary>
     /// Wiring is set up on each assignment: the drag event goes to OnDragStart and the end of the
-    /// drag goes to OnDragEnd.
+    /// drag goes to OnDragEnd; the previous drag's wiring is removed first.
     /// </summary>
     public Drag Drag { 
         get => drag; 
         set {
+            if (drag != null)
+            {
+                drag.OnDragEvent.RemoveListener(OnDragStart);
+                drag.OnEndDragEvent.RemoveListener(OnDragEnd);
+            }
             drag = value;
             if (drag != null)
             {

@@ -294,10 +294,9 @@ public class MainMenuViewModel : BindableMonoBehaviour
 
     private void GameExit()
     {
+        pressEscapeKey = true;
         OpenExitGameAd();
         ServiceProviderManager.Instance.ExitGame();
-
-        pressEscapeKey = false;
     }
 
     private void OnGameExitComplete(bool isExit)

@@ -14,6 +14,7 @@ namespace UnityEngine.Events
         readonly List<Delegate> listeners = new List<Delegate>();
 
         protected void Add(Delegate call) { if (call != null) listeners.Add(call); }
+        protected void Remove(Delegate call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
 
         // A listener added while the event runs takes effect from the next Invoke.
@@ -44,6 +45,7 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { Add(call); }
+        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
         public void Invoke(T0 arg0, T1 arg1) { Raise(d => ((UnityAction<T0, T1>)d)(arg0, arg1)); }
     }
 }

@@ -74,6 +74,12 @@ public class MenuTests
         Boxes.Answer(MainMenuStateName.ExitMessagebox, MessageBoxResult.No);
         EngineHost.RunFrame();
         Assert.False(EngineHost.QuitRequested);
+        Boxes.Close(MainMenuStateName.ExitMessagebox);
+        EngineHost.SetKey(KeyCode.Escape, true);
+        EngineHost.RunFrame();
+        EngineHost.SetKey(KeyCode.Escape, false);
+        EngineHost.RunFrame();
+        Assert.True(Boxes.IsOpen(MainMenuStateName.ExitMessagebox));
         Boxes.Answer(MainMenuStateName.ExitMessagebox, MessageBoxResult.Yes);
         Assert.True(EngineHost.QuitRequested);
     }
@@ -229,6 +235,7 @@ public class MenuTests
             languages.NextLanguage(languages.currentType);
             Assert.Equal("English", Localization.Instance.Get(0));
             Assert.Equal("English", languages.currentName);
+            Assert.Equal(Language.ENU, languages.GetCurrenttype(Language.CHS));
             languages.LastLanguage(languages.currentType);
             Assert.Equal("简体中文", languages.currentName);
             languages.NextLanguage(languages.currentType);

@@ -88,6 +88,13 @@ public class UiBehaviourTests
         EngineHost.RunFrames(2);
         Assert.False(image.gameObject.activeSelf);
         Assert.Empty(EngineHost.Exceptions);
+
+        // A tag whose sprite is not in the table is skipped; the tags after it are still laid out.
+        text.text = "<color=\"#00000000\"><quad name=dog /></color><color=\"#00000000\"><quad name=cat /></color>";
+        EngineHost.RunFrames(2);
+        Assert.True(image.gameObject.activeSelf);
+        Assert.Equal(new Vector2(text.text.IndexOf("<quad name=cat") * 40 + 20, 20), image.rectTransform.anchoredPosition);
+        Assert.Empty(EngineHost.Exceptions);
     }
 
     [Fact]

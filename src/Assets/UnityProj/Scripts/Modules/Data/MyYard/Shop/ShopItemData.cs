@@ -68,7 +68,7 @@ namespace Gravity.Farm
                 }
                 else
                 {
-                    return DefaultPrice.ToString("#");
+                    return DefaultPrice.ToString("0");
                 }
             }
         }
