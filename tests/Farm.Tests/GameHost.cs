@@ -66,17 +66,18 @@ public sealed class GameHost : IDisposable
         return Startup = BootScene.Build(startLogin);
     }
 
-    /// <summary>Boots and runs frames until the Start Game button shows.</summary>
-    public bool BootToStartButton(bool startLogin = false)
+    /// <summary>Boots, lets configure set inspector values, and runs frames until the Start Game button shows.</summary>
+    public bool BootToStartButton(bool startLogin = false, System.Action configure = null)
     {
         Boot(startLogin);
+        configure?.Invoke();
         return EngineHost.RunUntil(() => Startup && Startup.ShowStartGameButton, 3000);
     }
 
     /// <summary>Boots, presses Start Game and runs until the MainMenu scene is active.</summary>
-    public void StartGame(bool startLogin = false)
+    public void StartGame(bool startLogin = false, System.Action configure = null)
     {
-        Xunit.Assert.True(BootToStartButton(startLogin), Output);
+        Xunit.Assert.True(BootToStartButton(startLogin, configure), Output);
         Startup.StartGame.Execute();
         Xunit.Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 300), Output);
         EngineHost.RunFrames(2);

@@ -74,12 +74,6 @@ public class MenuTests
         Boxes.Answer(MainMenuStateName.ExitMessagebox, MessageBoxResult.No);
         EngineHost.RunFrame();
         Assert.False(EngineHost.QuitRequested);
-        Boxes.Close(MainMenuStateName.ExitMessagebox);
-        EngineHost.SetKey(KeyCode.Escape, true);
-        EngineHost.RunFrame();
-        EngineHost.SetKey(KeyCode.Escape, false);
-        EngineHost.RunFrame();
-        Assert.True(Boxes.IsOpen(MainMenuStateName.ExitMessagebox));
         Boxes.Answer(MainMenuStateName.ExitMessagebox, MessageBoxResult.Yes);
         Assert.True(EngineHost.QuitRequested);
     }

@@ -1,7 +1,6 @@
 using Gravity.DataBinding;
 using Gravity.Farm;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using static UiBehaviourTests;
 
@@ -58,19 +57,8 @@ public class TutorialTests
         ClientService.Instance.ServerService.SetTutorialState((int)stage);
         EngineHost.RunFrames(2);
         game.Restart();
-        StartWith(game, configure);
+        game.StartGame(configure: configure);
         Assert.Equal(stage, Guide.CurrentStage);
-    }
-
-    /// <summary>Starts the game with the guide's stages changed first, as its inspector may hold them.</summary>
-    static void StartWith(GameHost game, System.Action configure)
-    {
-        game.Boot();
-        configure?.Invoke();
-        Assert.True(EngineHost.RunUntil(() => game.Startup.ShowStartGameButton, 3000), game.Output);
-        game.Startup.StartGame.Execute();
-        Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 300), game.Output);
-        EngineHost.RunFrames(2);
     }
 
     [Fact]
@@ -310,7 +298,7 @@ public class TutorialTests
         Assert.Empty(EngineHost.Exceptions);
 
         game.Restart();
-        StartWith(game, emptyLastStage);
+        game.StartGame(configure: emptyLastStage);
         Assert.Equal(GuideStageType.MaxCount, Guide.CurrentStage);
         Assert.Empty(EngineHost.Exceptions);
     }
@@ -320,7 +308,7 @@ public class TutorialTests
     {
         using var game = new GameHost();
         // The first stage and the water guide also hold a step of the same type for another extra value.
-        StartWith(game, () =>
+        game.StartGame(configure: () =>
         {
             Guide.tutorialConfigData[0].stepList.Add(new TutorialGuideManager.TutorialGuideStepItem { stepType = GuideStepType.ClickFarm, targetValue = 1, extraValue = 1 });
             Guide.conditionTutorialConfig.Find(g => g.stage == ConditionTutorialStage.Water).stepList.Add(new TutorialGuideManager.ConditionTutorialStepItem { stepType = GuideStepType.Drag, ralateConditionStage = ConditionTutorialStage.Water, targetValue = 1, extraValue = (int)SpeciesAction.Food });
