@@ -495,12 +495,12 @@ public class TutorialGuideManager : MonoBehaviour
         stageDictionary = new Dictionary<GuideStageType, TutorialStageState>();
         foreach (var item in tutorialConfigData)
         {
-            stageDictionary.Add((GuideStageType)item.stage, item);
+            stageDictionary.Add(item.stage, item);
         }
         conditionStageDictionary = new Dictionary<ConditionTutorialStage, ConditionTutorialStageState>();
         foreach (var item in conditionTutorialConfig)
         {
-            conditionStageDictionary.Add((ConditionTutorialStage)item.stage, item);
+            conditionStageDictionary.Add(item.stage, item);
         }
     }
 
@@ -1140,7 +1140,6 @@ public class TutorialGuideManager : MonoBehaviour
         TutorialStageState tutorialStageState = null;
         if (!stageDictionary.TryGetValue(currentStage, out tutorialStageState))
             return;
-        var currentStepInfo = tutorialStageState.currentStepInfo;
     }
 
     public void ResetToLevelNodePanel()
@@ -1148,7 +1147,6 @@ public class TutorialGuideManager : MonoBehaviour
         TutorialStageState tutorialStageState = null;
         if(!stageDictionary.TryGetValue(currentStage, out tutorialStageState))
             return;
-        var currentStepInfo = tutorialStageState.currentStepInfo;
     }
 
     public void MoveToLevelNodePanel()
@@ -1160,7 +1158,6 @@ public class TutorialGuideManager : MonoBehaviour
         TutorialStageState tutorialStageState = null;
         if (!stageDictionary.TryGetValue(currentStage, out tutorialStageState))
             return;
-        var currentStepInfo = tutorialStageState.currentStepInfo;
     }
 
     public void CompleteTutorialStageState(ITutorialItem childNode, bool force = false)

@@ -500,17 +500,6 @@ public class TutorialItemBinder : MonoBehaviour, ITutorialItem
             var oldDragTargetPosition = tutorialGuideMgr.TransformPosition(trans.position, canvasCamera);
             tutorialGuideMgr.SetPositionIgnoreHand(oldDragTargetPosition, trans, true);
         }
-
-        if (!EnableTutorial)
-        {
-            return;
-        }
-
-        trans = targetView ? targetView : transform;
-        if (parentNode)
-        {
-            _ = trans.parent != parentNode;
-        }
     }
 
     private void OnDisable()
