@@ -85,7 +85,7 @@ public class ProcessControl : MonoBehaviour
             return;
         }
         root.SetActive(true);
-        targetValue = (float)index / (float)(stateList.Count - 1);
-        startValue = (float)(index - 1) / (float)(stateList.Count - 1);
+        targetValue = (float)index / (stateList.Count - 1);
+        startValue = (float)(index - 1) / (stateList.Count - 1);
     }
 }

@@ -68,7 +68,7 @@ public class UIFlyItem : MonoBehaviour
                 case FlyStateType.Prepare:
                     timer = new Timer(holdTime);
                     forceDirection = Random.onUnitSphere;
-                    if ((bool) rigidbody)
+                    if (rigidbody)
                     {
                         rigidbody.isKinematic = false;
                         rigidbody.WakeUp();
@@ -78,7 +78,7 @@ public class UIFlyItem : MonoBehaviour
 
                 case FlyStateType.Flying:
                     timer = new Timer(duration);
-                    if ((bool) rigidbody)
+                    if (rigidbody)
                     {
                         rigidbody.isKinematic = true;
                     }
@@ -167,8 +167,7 @@ public class UIFlyItem : MonoBehaviour
         // the flight.
         if (!mainMenu)
         {
-            var deltaTime = Time.unscaledDeltaTime;
-            timer.Update(deltaTime);
+            timer.Update(Time.unscaledDeltaTime);
         }
         else
         {
@@ -239,15 +238,14 @@ public class UIFlyItem : MonoBehaviour
 
         if (!mainMenu)
         {
-            var deltaTime = Time.unscaledDeltaTime;
-            timer.Update(deltaTime);
+            timer.Update(Time.unscaledDeltaTime);
         }
         else
         {
             timer.Update();
         }
 
-        if ((bool) rigidbody)
+        if (rigidbody)
         {
             // Spins along the random direction chosen on entering Prepare, for the whole hold
             // time.
