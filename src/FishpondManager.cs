@@ -313,7 +313,7 @@ public class FishpondManager : FarmManager
 	}
 
 	// 播放语音，播放期间不重复播放
-	public IEnumerator PlayVoice(float delayTime, float auidioTime, string audioName, string stateName)
+	public IEnumerator PlayVoice(float delayTime, float audioTime, string audioName, string stateName)
 	{
 		if (!voiceDic.ContainsKey(audioName))
 		{
@@ -324,7 +324,7 @@ public class FishpondManager : FarmManager
 		{
 			voiceDic[audioName] = false;
 			GameAudioManager.SingleAudio(audioName);
-			yield return new WaitForSeconds(auidioTime);
+			yield return new WaitForSeconds(audioTime);
 			voiceDic[audioName] = true;
 		}
 	}

@@ -484,7 +484,7 @@ public class Garden : Species
         }
         if (NestState.CurrentState == 6)
         {
-            SetEmptyAnimatoin();
+            SetEmptyAnimation();
         }
     }
 
@@ -526,7 +526,7 @@ public class Garden : Species
         treeAnimationState.AddAnimation(0, aniStateTable[namekey], true, 0);
     }
 
-    void SetEmptyAnimatoin()
+    void SetEmptyAnimation()
     {
         treeAnimationState.ClearTracks();
         treeAnimationState.AddAnimation(0, "Kong", false, 0);

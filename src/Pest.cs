@@ -59,7 +59,7 @@ public class Pest : MonoBehaviour
                 isStart = true;
                 break;
             case PestType.Mew:
-                moveTweener = transform.DOLocalMove(pos, 2f * GetMulriple(true)).SetEase(Ease.Linear);
+                moveTweener = transform.DOLocalMove(pos, 2f * GetMultiple(true)).SetEase(Ease.Linear);
                 break;
         }
         //猫头鹰叫的声音
@@ -117,7 +117,7 @@ public class Pest : MonoBehaviour
                 transform.localRotation = Quaternion.Euler(0, 0, 0);
                 PlayAnimation("Die");
                 FishpondManager.Instance.RecoverLobsterMove(Index);
-                transform.DOLocalMove(targetPos + new Vector3((GetMulriple(false) - 1) * targetPos.x, 0, 0), 2 * GetMulriple(false)).SetEase(Ease.Linear).OnComplete(() =>
+                transform.DOLocalMove(targetPos + new Vector3((GetMultiple(false) - 1) * targetPos.x, 0, 0), 2 * GetMultiple(false)).SetEase(Ease.Linear).OnComplete(() =>
                 {
                     Reset();
                     FishpondManager.Instance.FinishPondAction(Index);
@@ -192,7 +192,7 @@ public class Pest : MonoBehaviour
     /// 获取路线倍率
     /// </summary>
     /// <returns></returns>
-    private int GetMulriple(bool start)
+    private int GetMultiple(bool start)
     {
         if ((index % 2 == 0))
         {

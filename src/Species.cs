@@ -24,10 +24,10 @@ public class Species : BindableMonoBehaviour, ISpeciesActionReceive
     public SpeciesAction NextAction {
         get
         {
-            SpeciesSequenceItemData sequeceData = GameDataSet.Instance.GetSequence(nestState.SeqID);
+            SpeciesSequenceItemData sequenceData = GameDataSet.Instance.GetSequence(nestState.SeqID);
             int state = nestState.CurrentState + 1;
-            if (state >= sequeceData.actions.Count) return sequeceData.actions[0];
-            return sequeceData.actions[state];
+            if (state >= sequenceData.actions.Count) return sequenceData.actions[0];
+            return sequenceData.actions[state];
         }
     }
     public List<SpeciesProductItemData> ProductData { get { return GameDataSet.Instance.GetSpeciesProduct(nestState.SpeciesType); } }
