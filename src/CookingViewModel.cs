@@ -109,11 +109,11 @@ public class CookingViewModel : BindableMonoBehaviour
                     GameAudioManager.SingleAudio("BoilingWater");
                     for (int i = 0; i < cookNum; i++)
                     {
-                        Transform old = steamerGrids[i].Find("Chufang_smoke");
-                        if (old != null)
+                        Transform smoke = steamerGrids[i].Find("Chufang_smoke");
+                        if (smoke != null)
                         {
-                            old.gameObject.SetActive(true);
-                            old.GetComponent<ParticleSystem>().Play();
+                            smoke.gameObject.SetActive(true);
+                            smoke.GetComponent<ParticleSystem>().Play();
                         }
                     }
                     canSmoke = false;
@@ -126,9 +126,9 @@ public class CookingViewModel : BindableMonoBehaviour
                     CloseFire();
                     for (int i = 0; i < cookNum; i++)
                     {
-                        Transform old = steamerGrids[i].Find("Chufang_smoke");
-                        if (old != null)
-                            old.gameObject.SetActive(false);
+                        Transform smoke = steamerGrids[i].Find("Chufang_smoke");
+                        if (smoke != null)
+                            smoke.gameObject.SetActive(false);
                     }
                     cookState = CookState.Cooked;
                 }

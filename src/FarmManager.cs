@@ -124,7 +124,7 @@ public class FarmManager : BindableMonoBehaviour
         {
             client.ReplySetTutorialStateEvent += Client_ReplySetTutorialStateEvent;
             client.ReplySetTutorialFlagEvent += Client_ReplySetTutorialFlagEvent;
-            client.ReplyViewAdEvent += OnReplyViewReviveAdEvent;
+            client.ReplyViewAdEvent += OnReplyViewAdEvent;
         }
 
         //判断是果树的有无新手引导
@@ -232,11 +232,11 @@ public class FarmManager : BindableMonoBehaviour
         {
             client.ReplySetTutorialStateEvent -= Client_ReplySetTutorialStateEvent;
             client.ReplySetTutorialFlagEvent -= Client_ReplySetTutorialFlagEvent;
-            client.ReplyViewAdEvent -= OnReplyViewReviveAdEvent;
+            client.ReplyViewAdEvent -= OnReplyViewAdEvent;
         }
     }
 
-    void OnReplyViewReviveAdEvent(ViewAdResult result, ViewAdReplyMessage replyMsg)
+    void OnReplyViewAdEvent(ViewAdResult result, ViewAdReplyMessage replyMsg)
     {
         //判断是否播放成功
         if (result!=ViewAdResult.Success)

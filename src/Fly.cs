@@ -98,11 +98,11 @@ public class Fly : MonoBehaviour
         }
         // Locked axes are applied in local space after the move and override those components
         // every frame.
-        var vector3 = transform.localPosition;
-        vector3.x = keepX ? xValue : vector3.x;
-        vector3.y = keepY ? yValue : vector3.y;
-        vector3.z = keepZ ? zValue : vector3.z;
-        transform.localPosition = vector3;
+        var localPosition = transform.localPosition;
+        localPosition.x = keepX ? xValue : localPosition.x;
+        localPosition.y = keepY ? yValue : localPosition.y;
+        localPosition.z = keepZ ? zValue : localPosition.z;
+        transform.localPosition = localPosition;
         if (timer.IsEnd)
         {
             transform.position = target.position;
