@@ -499,9 +499,9 @@ namespace Gravity.Farm
                 return;
 
             var now = TimeUtility.Now();
-            var today = now.AddDays(1);
-            var tomorow = new DateTime(today.Year, today.Month, today.Day, 0, 0, 0);
-            dailyResetTask = timeService.CreateScheduledAction(OnDailyReset, tomorow - now);
+            var tomorrow = now.AddDays(1);
+            var midnight = new DateTime(tomorrow.Year, tomorrow.Month, tomorrow.Day, 0, 0, 0);
+            dailyResetTask = timeService.CreateScheduledAction(OnDailyReset, midnight - now);
             timeService.StartTask(dailyResetTask);
         }
 
