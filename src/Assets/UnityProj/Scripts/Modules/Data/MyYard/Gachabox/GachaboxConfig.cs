@@ -255,11 +255,11 @@ namespace Gravity.Farm
         {
             if (obj == null)
                 return false;
-            ItemReferenceData doll = obj as ItemReferenceData;
-            if (doll == null)
+            ItemReferenceData itemRef = obj as ItemReferenceData;
+            if (itemRef == null)
                 return false;
             else
-                return Equals(doll);
+                return Equals(itemRef);
         }
 
         public override int GetHashCode()
