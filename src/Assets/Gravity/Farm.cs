@@ -173,8 +173,7 @@ namespace Gravity.Farm
             //4.状态
             private AdsItemSate itemState;
             /// <summary>
-            /// Slot 3, bit 0x8, the highest bit this type uses; the type name AdsItemSate is used
-            /// as declared.
+            /// Slot 3, bit 0x8, the highest bit this type uses.
             /// </summary>
             public AdsItemSate ItemState
             {
@@ -382,7 +381,7 @@ namespace Gravity.Farm
             //5.鱼铁使用中的皮肤id
             private string railSkin;
             /// <summary>
-            /// Declared as String, the same type as the private string field; slot 4, bit 0x10.
+            /// Slot 4, bit 0x10.
             /// </summary>
             public String RailSkin
             {
@@ -837,7 +836,7 @@ namespace Gravity.Farm
         }
         #endregion
 
-        //网络模块的协议引擆
+        //网络模块的协议引擎
         public class ServerNetworkServiceProxy : IServerNetworkService
         {
             /// <summary>
