@@ -89,7 +89,7 @@ public class AnalyticsManager : MonoBehaviour
     /// </summary>
     void CreateProvider()
     {
-        currentProvider = new DummyAnalytisProvider();
+        currentProvider = new DummyAnalyticsProvider();
         currentProvider.EnableDebug = enableDebug;
 
         if (providerType == AnalyticsProviderType.VIGame)

@@ -1,7 +1,7 @@
 /// <summary>
 /// An IAnalyticsProvider whose send methods do nothing; EnableDebug is only stored.
 /// </summary>
-public class DummyAnalytisProvider : IAnalyticsProvider
+public class DummyAnalyticsProvider : IAnalyticsProvider
 {
     public bool EnableDebug
     {
