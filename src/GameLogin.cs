@@ -140,7 +140,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
         ClientNetworkService.Instance.ReplyLoginEvent += Instance_ReplyLoginEvent;
         ClientNetworkService.Instance.ReplyCreateAccountEvent += Instance_ReplyCreateAccountEvent;
         ClientNetworkService.Instance.ReplyGetServerVersionEvent += Instance_ReplyGetServerVersionEvent;
-        ClientService.Instance.ReplyGetTutorialFlagEvent += Instance_ReplyGetTriggerTutorialStateEvent;
+        ClientService.Instance.ReplyGetTutorialFlagEvent += Instance_ReplyGetTutorialFlagEvent;
 
         ConnectionController.Instance.ConnectionTimeout += OnConnectionTimeout;
         ConnectionController.Instance.Connected += OnConnected;
@@ -164,7 +164,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
         ClientNetworkService.Instance.ReplyLoginEvent -= Instance_ReplyLoginEvent;
         ClientNetworkService.Instance.ReplyCreateAccountEvent -= Instance_ReplyCreateAccountEvent;
         ClientNetworkService.Instance.ReplyGetServerVersionEvent -= Instance_ReplyGetServerVersionEvent;
-        ClientService.Instance.ReplyGetTutorialFlagEvent -= Instance_ReplyGetTriggerTutorialStateEvent;
+        ClientService.Instance.ReplyGetTutorialFlagEvent -= Instance_ReplyGetTutorialFlagEvent;
 
         if (ConnectionController.Instance != null)
         {
@@ -253,7 +253,7 @@ public class GameLogin : BindableMonoBehaviour, ITask
         CurrentState = State.TryLogin;
         ConnectionController.Instance.SessionController.Login();
     }
-    void Instance_ReplyGetTriggerTutorialStateEvent(uint state)
+    void Instance_ReplyGetTutorialFlagEvent(uint state)
     {
         loadingTask.sceneName = "MainMenu";
         done = true;

@@ -140,7 +140,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
 
         screenManagerEx.RegisterStateEvent("MainMenuPanel", EnterMainMenu, ExitMainMenu);
 
-        StartCoroutine(DelayStartGetGetPromoteApps());
+        StartCoroutine(DelayStartGetPromoteApps());
     }
 
     private void OnDestroy()
@@ -167,7 +167,7 @@ public class MainMenuViewModel : BindableMonoBehaviour
         }
     }
 
-    IEnumerator DelayStartGetGetPromoteApps() {
+    IEnumerator DelayStartGetPromoteApps() {
         yield return null;
         GetPromoteApps();
     }
