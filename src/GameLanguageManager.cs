@@ -35,7 +35,7 @@ public class GameLanguageManager : MonoBehaviour
     {
         languageUnitDictionary = new Dictionary<string, List<Language>>();
         //初始化 语言id与字典的关系
-        Language language0 = new Language { languageName = Localization.Instance.Get(0), languageType = global::Language.CHS };
+        Language language0 = new Language { languageName = Localization.Instance.Get(TranslationID.Language_Name), languageType = global::Language.CHS };
 
         #region 
         if (!(languageUnitDictionary.ContainsKey(language0.languageName)))
