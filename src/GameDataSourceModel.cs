@@ -487,8 +487,7 @@ public class GameDataSourceModel : BindableObject
         string[] types = { "*.mp3", "*.wav" };
         foreach (var type in types)
         {
-            var if_files = System.IO.Directory.GetFiles(path, type);
-            allFiles.AddRange(if_files);
+            allFiles.AddRange(System.IO.Directory.GetFiles(path, type));
         }
 
         allFiles.Sort();

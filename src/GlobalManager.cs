@@ -412,8 +412,7 @@ public class ShopCurrencyItemModel : ShopItemModel
             // The localized name is used as a format template with Amount as {0}; for example,
             // "{0} Gold" with an Amount of 100 reads "100 Gold".
             var rawName = this.nestedCurrencyItemData.Name;
-            var currentName = string.Format(Localization.Instance.Get(rawName), this.nestedCurrencyItemData.Amount);
-            return currentName;
+            return string.Format(Localization.Instance.Get(rawName), this.nestedCurrencyItemData.Amount);
         }
     }
 
@@ -482,13 +481,13 @@ public abstract class ShopItemModel : Gravity.DataBinding.BindableObject
 
                 if (string.IsNullOrEmpty(localizePrice))
                 {
-                    return this.nestedShopItemData.PriceDesc.ToString();
+                    return this.nestedShopItemData.PriceDesc;
                 }
 
                 return localizePrice;
             }
 
-            return this.nestedShopItemData.PriceDesc.ToString();
+            return this.nestedShopItemData.PriceDesc;
         }
     }
 

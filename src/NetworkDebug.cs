@@ -35,8 +35,7 @@ public class NetworkDebug : MonoBehaviour
         NetworkCore.Instance.Init(serverHost, serverPort);
 
         var cns = ClientNetworkService.Instance;
-        var ssp = new ServerNetworkServiceProxy(NetworkCore.Instance.Client);
-        cns.ServerService = ssp;
+        cns.ServerService = new ServerNetworkServiceProxy(NetworkCore.Instance.Client);
 
         // Registers the client service's handlers with NetworkCore so they receive incoming
         // messages.

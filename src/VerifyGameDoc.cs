@@ -66,7 +66,6 @@ public class VerifyGameDoc : MonoBehaviour, ITask
             return default(T);
         }
 
-        var ser = EncryptionService.Instance;
-        return SaveHelper.Load<T>(path, ser);
+        return SaveHelper.Load<T>(path, EncryptionService.Instance);
     }
 }
