@@ -45,26 +45,26 @@ namespace Gravity.Farm {
 
 		private void RegisterHandlers()
     {
-			RegisterHandler(39017, ReplyCreateAccount);
-			RegisterHandler(60295, ReplyLogin);
-			RegisterHandler(46145, ReplyLogout);
-			RegisterHandler(55608, ReplyReconnect);
-			RegisterHandler(23190, ReplyGetServerVersion);
-			RegisterHandler(38905, ReplySetUsername);
-			RegisterHandler(17426, ReplySetUserIcon);
-			RegisterHandler(55331, ReplySetPlayerLevel);
-			RegisterHandler(49423, ReplySetDeviceToken);
-			RegisterHandler(6290, ReplySetPlatformInfo);
-			RegisterHandler(47000, PushAccountData);
-			RegisterHandler(29861, PushGameStateData);
-			RegisterHandler(18766, PushMailboxData);
-			RegisterHandler(18156, PushSocialData);
-			RegisterHandler(58754, PushSystemEvent);
-			RegisterHandler(55693, ReplyReadMail);
-			RegisterHandler(8785, ReplySendServiceMail);
-			RegisterHandler(1391, ReplyDownloadCloudDocument);
-			RegisterHandler(50946, ReplyUploadCloudDocument);
-			RegisterHandler(15988, ReplySyncCloudDocument);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplyCreateAccount, ReplyCreateAccount);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplyLogin, ReplyLogin);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplyLogout, ReplyLogout);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplyReconnect, ReplyReconnect);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplyGetServerVersion, ReplyGetServerVersion);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplySetUsername, ReplySetUsername);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplySetUserIcon, ReplySetUserIcon);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplySetPlayerLevel, ReplySetPlayerLevel);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplySetDeviceToken, ReplySetDeviceToken);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplySetPlatformInfo, ReplySetPlatformInfo);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.PushAccountData, PushAccountData);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.PushGameStateData, PushGameStateData);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.PushMailboxData, PushMailboxData);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.PushSocialData, PushSocialData);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.PushSystemEvent, PushSystemEvent);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplyReadMail, ReplyReadMail);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplySendServiceMail, ReplySendServiceMail);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplyDownloadCloudDocument, ReplyDownloadCloudDocument);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplyUploadCloudDocument, ReplyUploadCloudDocument);
+			RegisterHandler((ushort)ClientNetworkServiceMsgType.ReplySyncCloudDocument, ReplySyncCloudDocument);
 		}
 
     #region Message Handlers
