@@ -140,30 +140,26 @@ namespace Gravity.Farm {
 		}
 
 		private void PushAccountData(NetIncomingMessage im) {
-			var buf = im as NetBuffer;
 			if (PushAccountDataEvent != null) {
-				PushAccountDataEvent(buf);
+				PushAccountDataEvent(im);
 			}
 		}
 
     private void PushGameStateData(NetIncomingMessage im) {
-			var buf = im as NetBuffer;
 			if (PushGameStateDataEvent != null) {
-				PushGameStateDataEvent(buf);
+				PushGameStateDataEvent(im);
 			}
 		}
 
 		private void PushMailboxData(NetIncomingMessage im) {
-			var buf = im as NetBuffer;
 			if (PushMailboxDataEvent != null) {
-				PushMailboxDataEvent(buf);
+				PushMailboxDataEvent(im);
 			}
 		}
 
 		private void PushSocialData(NetIncomingMessage im) {
-			var buf = im as NetBuffer;
 			if (PushSocialDataEvent != null) {
-				PushSocialDataEvent(buf);
+				PushSocialDataEvent(im);
 			}
 		}
 

@@ -95,18 +95,15 @@ namespace Gravity.Farm
 		}
 		private void PushPlayerData(NetIncomingMessage im)
 		{
-			NetBuffer buffer = im;
-			this.PushPlayerDataEvent?.Invoke(buffer);
+			this.PushPlayerDataEvent?.Invoke(im);
 		}
 		private void PushInventoryData(NetIncomingMessage im)
 		{
-			NetBuffer buffer = im;
-			this.PushInventoryDataEvent?.Invoke(buffer);
+			this.PushInventoryDataEvent?.Invoke(im);
 		}
 		private void PushStateData(NetIncomingMessage im)
 		{
-			NetBuffer buffer = im;
-			this.PushStateDataEvent?.Invoke(buffer);
+			this.PushStateDataEvent?.Invoke(im);
 		}
 		private void ReplyBuyShopItem(NetIncomingMessage im)
 		{
