@@ -29,7 +29,7 @@ namespace UnityEngine
         internal static string Folder(string variable, params string[] fallback)
         {
             var v = Environment.GetEnvironmentVariable(variable);
-            return System.IO.Path.GetFullPath(string.IsNullOrEmpty(v) ? System.IO.Path.Combine(Repo, System.IO.Path.Combine(fallback)) : v);
+            return Path.GetFullPath(string.IsNullOrEmpty(v) ? Path.Combine(Repo, Path.Combine(fallback)) : v);
         }
     }
 
